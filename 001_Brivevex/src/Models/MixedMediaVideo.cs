@@ -1,0 +1,9 @@
+namespace Brivevex.Models
+{
+    /// <summary>
+    /// Adds no members; only the runtime type sets it apart.
+    /// </summary>
+    class MixedMediaVideo : MixedMedia
+    {   
+    }
+}
