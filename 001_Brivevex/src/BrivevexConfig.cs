@@ -24,11 +24,15 @@ namespace Brivevex
 
         public static string API_SERVICE_URL = "/index.php/api/service/v3/";
         /// <summary>
-        /// Built once when the class initializes, from the initial API_HOSTNAME; later changes to
-        /// API_HOSTNAME through updateServerSetting or GetServerSettingURL do not change this
-        /// value.
+        /// Built from API_HOSTNAME on every read, so the server chosen through updateServerSetting
+        /// or loaded by GetServerSettingURL serves every later call.
         /// </summary>
-        public static string API_HOSTNAME_SERVICE = API_HOSTNAME + API_SERVICE_URL;
+        public static string API_HOSTNAME_SERVICE { get { return API_HOSTNAME + API_SERVICE_URL; } }
+
+        /// <summary>
+        /// The reply status that means success.
+        /// </summary>
+        public static int SUCCESS_STATUS_CODE = 1;
 
         public static string PRIVATE_KEY = "YOUR_PRIVATE_KEY";
 
@@ -204,6 +208,7 @@ namespace Brivevex
             BrivevexConfig.player = player;
             BrivevexConfig.package = package;
             BrivevexConfig.ACCESS_TOKEN = access_token;
+            setAdsReport(player);
            
            SQLiteConnection sqLiteConnection = new SQLiteConnection ("Data Source=" + local_db_path);
             sqLiteConnection.Open();
@@ -252,6 +257,7 @@ namespace Brivevex
             string local_db_path = LOCAL_DIRECTORY + LOCAL_DB;
 
             BrivevexConfig.player = player;
+            setAdsReport(player);
 
             SQLiteConnection sqLiteConnection = new SQLiteConnection ("Data Source=" + local_db_path);
             sqLiteConnection.Open();
@@ -527,6 +533,7 @@ namespace Brivevex
                         Console.WriteLine("PLAYER STRING LENGTH: " + player_str.Length);
                         BrivevexConfig.player = JsonConvert.DeserializeObject<Player>(player_str);
                         BrivevexConfig.package = JsonConvert.DeserializeObject<Package>(package_str);
+                        setAdsReport(BrivevexConfig.player);
 
                         // Assumes the stored player JSON deserialized to a non-null object;
                         // geoLastUpdated records when the values were loaded, not when the
@@ -580,6 +587,8 @@ namespace Brivevex
             {
                 sqLiteConnection.Close();
             }
+
+            CURRENT_CAMPAIGN_DATA = campaignData;
         }
 
         public static int isEnableAdsReport = 0;
@@ -587,8 +596,29 @@ namespace Brivevex
         public static string adsReportAPIKey = "";
 
         /// <summary>
+        /// Takes the ads report switch, server and API key from the player's config JSON
+        /// ("ads_report", "ads_report_server", "ads_report_api_key"); without them reports stay
+        /// off.
+        /// </summary>
+        public static void setAdsReport(Player player)
+        {
+            isEnableAdsReport = 0;
+            try
+            {
+                System.Json.JsonObject config = System.Json.JsonValue.Parse(player.config.Replace("\\", "")) as System.Json.JsonObject;
+                adsReportServer = config.ContainsKey("ads_report_server") ? (string)config["ads_report_server"] : "";
+                adsReportAPIKey = config.ContainsKey("ads_report_api_key") ? (string)config["ads_report_api_key"] : "";
+                isEnableAdsReport = config.ContainsKey("ads_report") ? (int)config["ads_report"] : 0;
+            }
+            catch (Exception ex)
+            {
+                Console.WriteLine("ADS REPORT CONFIG NOT FOUND: " + ex.Message);
+            }
+        }
+
+        /// <summary>
         /// API_HOSTNAME is set only after the database write succeeds, because a failed write
-        /// throws before reaching it; API_HOSTNAME_SERVICE does not change.
+        /// throws before reaching it; API_HOSTNAME_SERVICE follows it.
         /// </summary>
         public static void updateServerSetting(string serverURL)
         {

@@ -1082,7 +1082,7 @@ namespace Brivevex
                 if (myMediaPlayer == null)
                 {
                     myMediaPlayer = new MediaPlayer();
-                    myMediaPlayer.MediaEnded += new EventHandler(LayoutAudio_MediaEnded);
+                    myMediaPlayer.MediaEnded += new System.EventHandler(LayoutAudio_MediaEnded);
                 }
                 myMediaPlayer.Open(new Uri(audioFile, UriKind.Absolute));
                 myMediaPlayer.Play();

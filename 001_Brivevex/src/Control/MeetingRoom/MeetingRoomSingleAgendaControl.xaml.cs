@@ -26,6 +26,8 @@ using System.Windows.Media;
 using System.Windows.Media.Animation;
 using System.Timers;
 using Brivevex.Models;
+using JsonObject = System.Json.JsonObject;
+using JsonArray = System.Json.JsonArray;
 
 namespace Brivevex.Control.MeetingRoom
 {

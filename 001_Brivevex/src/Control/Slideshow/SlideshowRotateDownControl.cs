@@ -84,7 +84,7 @@ namespace Brivevex.Control.Slideshow
 
 
             // Subscribe to the Completed event.
-            myHideStoryboard.Completed += new EventHandler(
+            myHideStoryboard.Completed += new System.EventHandler(
                 (object e, EventArgs s) =>
                 {
                     // Reports only when reporting is on, metadata exists for the current index,
@@ -198,7 +198,7 @@ namespace Brivevex.Control.Slideshow
 
 
                     // Subscribe to the Completed event.
-                    mShowStoryboard.Completed += new EventHandler(
+                    mShowStoryboard.Completed += new System.EventHandler(
                             (object id, EventArgs or) =>
                             {
                                 // The exit timer owns opacity while it runs; after it completes
@@ -394,7 +394,7 @@ namespace Brivevex.Control.Slideshow
 
 
             // Subscribe to the Completed event.
-            myShowStoryboard.Completed += new EventHandler(
+            myShowStoryboard.Completed += new System.EventHandler(
                     (object e, EventArgs s) =>
                     {
 

@@ -81,7 +81,7 @@ namespace Brivevex.Control.Slideshow
 
 
             // Subscribe to the Completed event.
-            myHideStoryboard.Completed += new EventHandler(
+            myHideStoryboard.Completed += new System.EventHandler(
                 (object e, EventArgs s) =>
                 {
                     // Reports only when reporting is on, metadata covers the current index, and a
@@ -189,7 +189,7 @@ namespace Brivevex.Control.Slideshow
 
 
                     // Subscribe to the Completed event.
-                    mShowStoryboard.Completed += new EventHandler(
+                    mShowStoryboard.Completed += new System.EventHandler(
                             (object id, EventArgs or) =>
                             {
                                 myImage.Opacity = 1.0;
@@ -375,7 +375,7 @@ namespace Brivevex.Control.Slideshow
 
 
             // Subscribe to the Completed event.
-            myShowStoryboard.Completed += new EventHandler(
+            myShowStoryboard.Completed += new System.EventHandler(
                     (object e, EventArgs s) =>
                     {
 

@@ -42,7 +42,7 @@ namespace Brivevex.Control.Slideshow
             myStoryboard.Children.Add(myDoubleAnimation);
             Storyboard.SetTarget(myStoryboard, myImage);
             Storyboard.SetTargetProperty(myStoryboard, new PropertyPath("Opacity"));
-            myStoryboard.Completed += new EventHandler(delegate (object aSender, EventArgs aE) {
+            myStoryboard.Completed += new System.EventHandler(delegate (object aSender, EventArgs aE) {
 
                 // Reporting needs metadata for the current index and a start time. After writing,
                 // tsStartShowing is set to -1 so the same display cannot be reported twice.
@@ -86,7 +86,7 @@ namespace Brivevex.Control.Slideshow
                 myStoryboard3.Children.Add(myDoubleAnimation3);
                 Storyboard.SetTarget(myStoryboard3, myImage);
                 Storyboard.SetTargetProperty(myStoryboard3, new PropertyPath("Opacity"));
-                myStoryboard3.Completed += new EventHandler(delegate (object aSender2, EventArgs aE2)
+                myStoryboard3.Completed += new System.EventHandler(delegate (object aSender2, EventArgs aE2)
                 {
                     // The opacity is left at 0 so the control stays invisible until its next
                     // fade-in. The show step animates it from 0.
@@ -172,7 +172,7 @@ namespace Brivevex.Control.Slideshow
             myStoryboard2.Children.Add(myDoubleAnimation2);
             Storyboard.SetTarget(myStoryboard2, myImage);
             Storyboard.SetTargetProperty(myStoryboard2, new PropertyPath("Opacity"));
-            myStoryboard2.Completed += new EventHandler(delegate (object aSender, EventArgs aE) {
+            myStoryboard2.Completed += new System.EventHandler(delegate (object aSender, EventArgs aE) {
                 // The start time is set after the one-second fade-in, so the report excludes the
                 // transition.
                 tsStartShowing = (long)((DateTime.Now.Subtract(new DateTime(1970, 1, 1))).TotalMilliseconds - TimeZoneInfo.Local.GetUtcOffset(DateTime.UtcNow).TotalMilliseconds);

@@ -64,7 +64,7 @@ namespace Brivevex.Control.Slideshow
             myStoryboard.Children.Add(myDoubleAnimation);
             Storyboard.SetTarget(myStoryboard, myImage);
             Storyboard.SetTargetProperty(myStoryboard, new PropertyPath("Opacity"));
-            myStoryboard.Completed += new EventHandler(delegate (object aSender, EventArgs aE) {
+            myStoryboard.Completed += new System.EventHandler(delegate (object aSender, EventArgs aE) {
                 // A record is written only when reporting is on, metadata exists for the current
                 // index, and a start time was set by the show step. The -1 sentinel keeps the same
                 // display from being reported twice.
@@ -144,7 +144,7 @@ namespace Brivevex.Control.Slideshow
                 myStoryboard2.Children.Add(myDoubleAnimation2);
                 Storyboard.SetTarget(myStoryboard2, myImage);
                 Storyboard.SetTargetProperty(myStoryboard2, new PropertyPath("Opacity"));
-                myStoryboard2.Completed += new EventHandler(delegate (object aSender2, EventArgs aE2)
+                myStoryboard2.Completed += new System.EventHandler(delegate (object aSender2, EventArgs aE2)
                 {
                     // Opacity is restored so that the next time this control is shown it starts
                     // fully opaque.
@@ -268,7 +268,7 @@ namespace Brivevex.Control.Slideshow
             myStoryboard2.Children.Add(myDoubleAnimation2);
             Storyboard.SetTarget(myStoryboard2, myImage);
             Storyboard.SetTargetProperty(myStoryboard2, new PropertyPath("Opacity"));
-            myStoryboard2.Completed += new EventHandler(delegate (object aSender, EventArgs aE) {
+            myStoryboard2.Completed += new System.EventHandler(delegate (object aSender, EventArgs aE) {
                 // The display time starts only after the one-second entrance has finished, so the
                 // transition is not counted in the report.
                 tsStartShowing = (long)((DateTime.Now.Subtract(new DateTime(1970, 1, 1))).TotalMilliseconds - TimeZoneInfo.Local.GetUtcOffset(DateTime.UtcNow).TotalMilliseconds);

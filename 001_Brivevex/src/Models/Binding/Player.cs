@@ -1,3 +1,14 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Threading.Tasks;
+using Brivevex.Helpers;
+using Brivevex.Models.RESTResponse;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+using RestSharp;
+
 namespace Brivevex.Models.Binding
 {
     /// <summary>
@@ -32,5 +43,93 @@ namespace Brivevex.Models.Binding
         public string data_longitude { get; set; }
         public string config { get; set; }
         public string web_engine { get; set; }
+
+        /// <summary>
+        /// Asks the server for the player's campaign data. New data is stored and flagged with
+        /// isUpdated; the player in it is saved. A refusal or a failed request comes back in
+        /// error.
+        /// </summary>
+        public static Task<CheckCampaignResp> checkCampaign(string currentCampaignUUID)
+        {
+            return checkCampaign(currentCampaignUUID, DeviceInfoHelper.GetDeviceInfo(currentCampaignUUID));
+        }
+
+        internal static async Task<CheckCampaignResp> checkCampaign(string currentCampaignUUID, string deviceInfo)
+        {
+            IRestResponse response = await CoreModel.newClient().ExecuteAsync(CoreModel.newRequest("player/checkCampaign", deviceInfo));
+            CheckCampaignResp checkCampaignResp = new CheckCampaignResp();
+            checkCampaignResp.error = CoreModel.getError(response);
+            if (checkCampaignResp.error != null)
+            {
+                return checkCampaignResp;
+            }
+
+            Player player = JObject.Parse(response.Content)["data"]?["player"]?.ToObject<Player>();
+            if (player != null)
+            {
+                BrivevexConfig.updatePlayer(player);
+            }
+
+            if (response.Content != BrivevexConfig.CURRENT_CAMPAIGN_DATA)
+            {
+                BrivevexConfig.updateCampaignData(response.Content);
+                checkCampaignResp.isUpdated = true;
+            }
+            checkCampaignResp.campaignData = BrivevexConfig.CURRENT_CAMPAIGN_DATA;
+            return checkCampaignResp;
+        }
+
+        public static Task<ServerError> notifyStartDownloadCampaign(Dictionary<string, List<string>> dictCampaignFiles)
+        {
+            return notifyCampaignFiles("player/notifyStartDownloadCampaign", dictCampaignFiles);
+        }
+
+        public static Task<ServerError> notifyDownloadingFileInCampaign(Dictionary<string, List<string>> dictCampaignFiles)
+        {
+            return notifyCampaignFiles("player/notifyDownloadingFileInCampaign", dictCampaignFiles);
+        }
+
+        public static Task<ServerError> notifyFinishDownloadCampaign(Dictionary<string, List<string>> dictCampaignFiles)
+        {
+            return notifyCampaignFiles("player/notifyFinishDownloadCampaign", dictCampaignFiles);
+        }
+
+        /// <summary>
+        /// Sends the campaign uuid to file list map as JSON; null means the server took it.
+        /// </summary>
+        private static async Task<ServerError> notifyCampaignFiles(string resource, Dictionary<string, List<string>> dictCampaignFiles)
+        {
+            RestRequest request = CoreModel.newRequest(resource);
+            request.AddParameter("campaign_files", JsonConvert.SerializeObject(dictCampaignFiles));
+            return CoreModel.getError(await CoreModel.newClient().ExecuteAsync(request));
+        }
+
+        /// <summary>
+        /// Sends every stored ads display row to the ads report server. lastID is the newest row
+        /// sent, which the caller may then delete.
+        /// </summary>
+        internal static async Task<AdsTrackingResp> trackingAds()
+        {
+            List<AdsDisplayReport> reports = AdsDisplayReport.getAll();
+            RestRequest request = new RestRequest(Method.POST);
+            request.AddParameter("api_key", BrivevexConfig.adsReportAPIKey);
+            request.AddParameter("ads", JsonConvert.SerializeObject(reports));
+            IRestResponse response = await new RestClient(BrivevexConfig.adsReportServer).ExecuteAsync(request);
+
+            AdsTrackingResp adsTrackingResp = new AdsTrackingResp();
+            adsTrackingResp.error = CoreModel.getError(response);
+            adsTrackingResp.lastID = reports.Count > 0 ? (int)reports.Last().id : 0;
+            return adsTrackingResp;
+        }
+
+        /// <summary>
+        /// Uploads the JPEG at the given path, base64 encoded.
+        /// </summary>
+        public static async Task<ServerError> uploadScreenshot(string screenshotPath)
+        {
+            RestRequest request = CoreModel.newRequest("player/uploadScreenshot");
+            request.AddParameter("screenshot", Convert.ToBase64String(File.ReadAllBytes(screenshotPath)));
+            return CoreModel.getError(await CoreModel.newClient().ExecuteAsync(request));
+        }
     }
 }

@@ -2,6 +2,7 @@ using Newtonsoft.Json;
 using RestSharp;
 using Brivevex.Models.Binding;
 using System.Json;
+using JsonObject = System.Json.JsonObject;
 
 namespace Brivevex.Models.RESTResponse
 {

@@ -1,0 +1,19 @@
+// Stand-in for AudioSwitcher.AudioApi.CoreAudio, the Windows audio device API, which no
+// registry here serves. It is a device: the default playback device only keeps its volume.
+namespace AudioSwitcher.AudioApi.CoreAudio
+{
+    public class CoreAudioController
+    {
+        private static readonly CoreAudioDevice defaultPlaybackDevice = new CoreAudioDevice();
+
+        public CoreAudioDevice DefaultPlaybackDevice
+        {
+            get { return defaultPlaybackDevice; }
+        }
+    }
+
+    public class CoreAudioDevice
+    {
+        public double Volume { get; set; } = 100;
+    }
+}
