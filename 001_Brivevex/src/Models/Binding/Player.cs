@@ -51,10 +51,10 @@ namespace Brivevex.Models.Binding
         /// </summary>
         public static Task<CheckCampaignResp> checkCampaign(string currentCampaignUUID)
         {
-            return checkCampaign(currentCampaignUUID, DeviceInfoHelper.GetDeviceInfo(currentCampaignUUID));
+            return sendCheckCampaign(DeviceInfoHelper.GetDeviceInfo(currentCampaignUUID));
         }
 
-        internal static async Task<CheckCampaignResp> checkCampaign(string currentCampaignUUID, string deviceInfo)
+        internal static async Task<CheckCampaignResp> sendCheckCampaign(string deviceInfo)
         {
             IRestResponse response = await CoreModel.newClient().ExecuteAsync(CoreModel.newRequest("player/checkCampaign", deviceInfo));
             CheckCampaignResp checkCampaignResp = new CheckCampaignResp();
