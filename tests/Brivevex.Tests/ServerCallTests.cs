@@ -171,6 +171,26 @@ namespace Brivevex.Tests
         }
 
         [Fact]
+        public async Task the_weather_fetch_sends_the_location_and_carries_the_reply_or_its_error()
+        {
+            BrivevexConfig.geoLatitude = "13.75";
+            BrivevexConfig.geoLongitude = "100.5";
+            replies["forecast"] = "{\"data\":{\"city\":\"Bangkok\",\"current\":{\"temp\":\"32\"},\"forecast\":[]}}";
+
+            var weather = await CoreModel.getWeatherForecast();
+            replies["forecast"] = "{\"error\":{\"code\":\"3000\",\"detail\":\"No location\"}}";
+            var refused = await CoreModel.getWeatherForecast();
+
+            Assert.Null(weather.error);
+            Assert.Equal("Bangkok", (string)weather.jsonObject["data"]["city"]);
+            Assert.Equal("/index.php/api/service/v3/weather/forecast", server.requests[0].Key);
+            Assert.Equal("13.75", server.requests[0].Value["latitude"]);
+            Assert.Equal("100.5", server.requests[0].Value["longitude"]);
+            Assert.Equal("No location", refused.error.detail);
+            Assert.Null(refused.jsonObject);
+        }
+
+        [Fact]
         public void updateCampaignData_keeps_the_data_in_memory_in_step()
         {
             BrivevexConfig.updateCampaignData(campaignData);

@@ -134,7 +134,7 @@ namespace Brivevex.Control
         }
 
         // Method play next media
-        private void nextMedia()
+        protected void nextMedia()
         {
             currentMediaIndex++;
 
@@ -296,7 +296,7 @@ namespace Brivevex.Control
         }
 
         // Method play website
-        private void playWebsite(MixedMedia mixedMediaItem)
+        private protected virtual void playWebsite(MixedMedia mixedMediaItem)
         {
             System.Console.WriteLine("PLAYING NEXT WEBSITE");
             try { 

@@ -1,3 +1,4 @@
+using System.Json;
 using System.Net;
 using System.Threading.Tasks;
 using Brivevex.Helpers;
@@ -52,6 +53,31 @@ namespace Brivevex.Models
             RestRequest request = newRequest("player/verifyMACAddress", deviceInfo);
             request.AddParameter("mac_address", macAddress);
             return newClient().ExecuteAsync<DeviceVerificationResp>(request);
+        }
+
+        /// <summary>
+        /// The weather at BrivevexConfig.geoLatitude/geoLongitude, posted as "latitude" and
+        /// "longitude" to weather/forecast. The weather controls show the reply's values as given:
+        /// {"data": {"city": "Bangkok",
+        ///   "current": {"temp": "32°C", "description": "Sunny", "icon": "https://host/sunny.png"},
+        ///   "forecast": [{"day": "Mon", "max": "34°C", "min": "26°C", "icon": "https://host/rain.png"}, ...]}}
+        /// with all values strings, icons absolute image URLs, and five forecast days. jsonObject
+        /// is the whole reply, parsed only when there is no error.
+        /// </summary>
+        internal static async Task<WeatherForecastJSONResp> getWeatherForecast()
+        {
+            RestRequest request = newRequest("weather/forecast");
+            request.AddParameter("latitude", BrivevexConfig.geoLatitude);
+            request.AddParameter("longitude", BrivevexConfig.geoLongitude);
+
+            WeatherForecastJSONResp weatherForecastJSONResp = new WeatherForecastJSONResp();
+            weatherForecastJSONResp.response = await newClient().ExecuteAsync(request);
+            weatherForecastJSONResp.error = getError(weatherForecastJSONResp.response);
+            if (weatherForecastJSONResp.error == null)
+            {
+                weatherForecastJSONResp.jsonObject = JsonValue.Parse(weatherForecastJSONResp.response.Content) as System.Json.JsonObject;
+            }
+            return weatherForecastJSONResp;
         }
 
         internal static RestClient newClient()
