@@ -685,13 +685,13 @@ namespace Brivevex
         }
 
         /// <summary>
-        /// Any server other than the one named here is treated as reachable without a check.
+        /// Any server other than the cloud host is treated as reachable without a check.
         /// Otherwise it returns false only when DNS resolution throws a SocketException.
         /// </summary>
         public static bool IsConnectingToInternet()
         {
 
-            if (!BrivevexConfig.API_HOSTNAME.Contains("api.brivevex.example"))
+            if (!BrivevexConfig.API_HOSTNAME.Contains(API_HOSTNAME_CLOUD))
             {
                 return true;
             }

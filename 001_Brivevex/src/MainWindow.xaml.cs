@@ -97,9 +97,9 @@ namespace Brivevex
                 rk.SetValue(CurAssembly.GetName().Name, CurAssembly.Location);
                 rk.Close();
 
-                // OpenSubKey returns null when this key does not exist. Calling re.GetValue on
-                // that null throws, and the catch below swallows it.
-                RegistryKey re = Registry.CurrentUser.OpenSubKey("SOFTWARE\\Microsoft\\Internet Explorer\\Main\\FeatureControl\\FEATURE_BROWSER_EMULATION", true);
+                // CreateSubKey opens this key for writing, and creates it on a profile that lacks
+                // it.
+                RegistryKey re = Registry.CurrentUser.CreateSubKey("SOFTWARE\\Microsoft\\Internet Explorer\\Main\\FeatureControl\\FEATURE_BROWSER_EMULATION");
                 object myObject = re.GetValue("Brivevex.exe");
                 if (myObject == null)
                 {
@@ -399,9 +399,9 @@ namespace Brivevex
             // skips the downloads.
             if (!BrivevexConfig.IsConnectingToInternet() || (response.error != null && response.error.code == "0001"))
             {
-                // This dereferences response.error, which is null when the branch was entered only
-                // because there is no internet connection.
-                Console.WriteLine("ERROR MESSAGE: " + response.error.detail);
+                // response.error is null when the branch was entered only because there is no
+                // internet connection.
+                Console.WriteLine("ERROR MESSAGE: " + response.error?.detail);
                 Console.WriteLine("2 CAMPAIGN DATA: " + BrivevexConfig.CURRENT_CAMPAIGN_DATA);
 
                 if (BrivevexConfig.editingHostname)
@@ -952,9 +952,7 @@ namespace Brivevex
 
         private void mouseRightButtonDown(object sender, MouseButtonEventArgs e)
         {
-            // The text and caption arguments are swapped, so the dialog's title reads "Exit an
-            // application".
-            MessageBoxResult msgResult = System.Windows.MessageBox.Show("Exit an application", "Do you want to close this application?", MessageBoxButton.YesNo, MessageBoxImage.Exclamation);
+            MessageBoxResult msgResult = System.Windows.MessageBox.Show("Do you want to close this application?", "Exit an application", MessageBoxButton.YesNo, MessageBoxImage.Exclamation);
             if (msgResult == MessageBoxResult.Yes)
             {
                 Application.Current.Shutdown();
@@ -1027,9 +1025,9 @@ namespace Brivevex
                 // decides between MAC verification and device-ID registration.
                 BrivevexConfig.updateServerSetting(txtServerURL.Text.Trim());
                 getDeviceID();
-                // Only this hostname switches the view back to verification here. For any other
+                // Only the cloud host switches the view back to verification here. For any other
                 // host the settings panel stays visible while the MAC flow runs.
-                if (BrivevexConfig.API_HOSTNAME == "https://app.signage.example")
+                if (BrivevexConfig.API_HOSTNAME == BrivevexConfig.API_HOSTNAME_CLOUD)
                 {
                     gridDeviceIDVerification.Visibility = Visibility.Visible;
                     gridServerSetting.Visibility = Visibility.Collapsed;

@@ -304,9 +304,9 @@ namespace Brivevex.Helpers
                     {
                         foreach (ManagementObject info in information)
                         {
-                            TotalStorage += long.Parse(info["Size"]?.ToString());
-                            return TotalStorage;
+                            TotalStorage += long.Parse(info["Size"]?.ToString() ?? "0");
                         }
+                        return TotalStorage;
                     }
                 }
             }
