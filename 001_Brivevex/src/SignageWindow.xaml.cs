@@ -115,7 +115,7 @@ namespace Brivevex
             else
             {
                 this.currentCampaign = this.GetCurrentCampaign();
-                this.currentCampaignMain = myJsonValue["data"]["campaign"] as JsonObject;
+                this.currentCampaignMain = this.currentCampaign;
                 string configStr = myJsonObject["data"]["config"].ToString().Replace("\\", "");
                 configStr = configStr.Substring(1, configStr.Length - 2);
                 try
@@ -176,12 +176,6 @@ namespace Brivevex
             {
                 idleToAnotherSoftwareTimer.Dispose();
                 idleToAnotherSoftwareTimer = null;
-            }
-
-            if(adsReportTimer != null)
-            {
-                adsReportTimer.Dispose();
-                adsReportTimer = null;
             }
 
             if (currentProcessName != null)
@@ -710,7 +704,7 @@ namespace Brivevex
                     var boundaryTimelineOfRound = this.currentCampaign["layouts"][layoutIndex]["blocks"][blockIndex]["timelines"].Count;
                     for (var timelineIndex = 0; timelineIndex < boundaryTimelineOfRound; timelineIndex++)
                     {
-                        var keyOfTimeline = "timeline-id-" + blockKey;
+                        var keyOfTimeline = "timeline-id-" + blockKey + "-" + timelineIndex;
                         var durationOfOneTimeline = 600; //seconds
                         cumulativeTimeline += durationOfOneTimeline;
                         this.dictCumulativeTimeline.Add(keyOfTimeline, cumulativeTimeline);
@@ -744,7 +738,7 @@ namespace Brivevex
                     }
                     else
                     {
-                        double myGridPerRatio = this.rootWindow.Width / this.screenRatioHeight;
+                        double myGridPerRatio = this.rootWindow.Width / this.screenRatioWidth;
                         this.myGrid.Width = this.screenRatioWidth * myGridPerRatio;
                         this.myGrid.Height = this.screenRatioHeight * myGridPerRatio;
                     }
@@ -816,7 +810,7 @@ namespace Brivevex
                 bool isExistsWebBrowser = false;
                 for (int childrenIndex = 0; childrenIndex < this.myGrid.Children.Count; childrenIndex++)
                 {
-                    UserControl myUserControl = (UserControl)this.myGrid.Children[childrenIndex];
+                    if (!(this.myGrid.Children[childrenIndex] is UserControl myUserControl)) continue;
                     if (myUserControl is Control.WebURLControl || myUserControl is Control.WebBrowserControl)
                     {
                         isExistsWebBrowser = true;
@@ -856,7 +850,7 @@ namespace Brivevex
                     {
 
                         BlockDetail myBlockDetail = new BlockDetail();
-                        myBlockDetail.ID = $"{this.currentCampaign["layouts"][this.layoutIndex]["blocks"][blockIndex]["id"]}";
+                        myBlockDetail.ID = $"{this.currentCampaign["layouts"][this.layoutIndex]["blocks"][blockIndex]["id"]}" + "-" + this.layoutIndex + "-" + blockIndex;
                         if (this.currentCampaign["layouts"][this.layoutIndex]["blocks"][blockIndex].ContainsKey("ordering"))
                         {
                             myBlockDetail.Ordering = (int)this.currentCampaign["layouts"][this.layoutIndex]["blocks"][blockIndex]["ordering"];
@@ -1119,7 +1113,7 @@ namespace Brivevex
                         var timelineIndex = this.dictCurrentTimelineOfBlock[blockKey];
                         var ccuOfBlock = this.dictCurrentCumulativeOfBlock[blockKey];
 
-                        var keyOfTimeline = "timeline-id-" + blockKey;
+                        var keyOfTimeline = "timeline-id-" + blockKey + "-" + timelineIndex;
                         var cUOfTimeline = this.dictCumulativeTimeline[keyOfTimeline];
 
                         if (ccuOfBlock >= cUOfTimeline)
@@ -1198,7 +1192,7 @@ namespace Brivevex
             for (int childrenIndex = 0; childrenIndex < this.myGrid.Children.Count; childrenIndex++)
             {
                 Application.Current.Dispatcher.Invoke(new Action(() => {
-                    UserControl myUserControl = (UserControl)this.myGrid.Children[childrenIndex];
+                    if (!(this.myGrid.Children[childrenIndex] is UserControl myUserControl)) return;
                     BlockDetail myBlockDetail = (BlockDetail)myUserControl.GetValue(TagProperty);
                     if (myBlockDetail.ID == blockID)
                     {
@@ -1390,7 +1384,7 @@ namespace Brivevex
                 //resizing children
                 for (int childrenIndex = 0; childrenIndex < this.myGrid.Children.Count; childrenIndex++)
                 {
-                    UserControl myUserControl = (UserControl)this.myGrid.Children[childrenIndex];
+                    if (!(this.myGrid.Children[childrenIndex] is UserControl myUserControl)) continue;
                     BlockDetail myBlockDetail = (BlockDetail)myUserControl.GetValue(TagProperty);
                     myUserControl.Margin = new Thickness(this.GetWidth_PixelFromRatio(myBlockDetail.Left), this.GetHeight_PixelFromRatio(myBlockDetail.Top), 0, 0);
                     myUserControl.Width = this.GetWidth_PixelFromRatio(myBlockDetail.Width);
@@ -1403,6 +1397,7 @@ namespace Brivevex
         {
             this.currentCampaign = this.currentCampaignMain;
             this.campaignStacks = new List<HistoryCampaign>();
+            this.currentIdleInteractiveDuration = 0;
             this.KeepDictCumulative();
             this.initMyGridSize();
             this.cumulativeSecond = 0;
@@ -1453,7 +1448,7 @@ namespace Brivevex
             {
                 if (BrivevexConfig.player.lock_screen_app == 0)
                 {
-                    MessageBoxResult mr = MessageBox.Show("Exit an application", "Do you want to close this application?",
+                    MessageBoxResult mr = MessageBox.Show("Do you want to close this application?", "Exit an application",
                         MessageBoxButton.YesNo, MessageBoxImage.Exclamation);
                     if (mr == MessageBoxResult.Yes)
                     {
@@ -1463,7 +1458,7 @@ namespace Brivevex
                     {
                         if (BrivevexConfig.API_HOSTNAME != BrivevexConfig.API_HOSTNAME_CLOUD)
                         {
-                            MessageBoxResult mr2 = MessageBox.Show("Setting hostname", "Do you want to setting hostname?",
+                            MessageBoxResult mr2 = MessageBox.Show("Do you want to setting hostname?", "Setting hostname",
                             MessageBoxButton.YesNo, MessageBoxImage.Exclamation);
                             if (mr2 == MessageBoxResult.Yes)
                             {
@@ -1660,6 +1655,7 @@ namespace Brivevex
                 {
                     foundCampaign = true;
                     this.campaignStacks = new List<HistoryCampaign>();
+                    this.currentIdleInteractiveDuration = 0;
                     this.currentCampaign = this.currentCampaignMain;
                 }
                 else
@@ -2291,6 +2287,11 @@ namespace Brivevex
                 {
                     myVideoPlaylistControl.Crop((string)myData["crop"]);
                 }
+
+                if (myData.ContainsKey("is_mute"))
+                {
+                    myVideoPlaylistControl.SetIsMuted((bool)myData["is_mute"]);
+                }
                 myVideoPlaylistControl.RunVideoProgram();
                 if (link_campaign != "" && link_campaign != null)
                 {
@@ -2783,6 +2784,7 @@ namespace Brivevex
             myDateTimeControl.SetFormat((string)myData["format"]);
             myDateTimeControl.SetBackgroundColor((string)myData["bgcolor"], (string)myData["transparent"]);
             myDateTimeControl.SetFontColor((string)myData["color"]);
+            myDateTimeControl.SetFontFamily((string)myData["font"], myData.ContainsKey("fontObject") ? myData["fontObject"] as JsonObject : null);
 
             myDateTimeControl.BeginDateTime();
 
@@ -3025,6 +3027,8 @@ namespace Brivevex
             MarqueeHTMLControl myMarqueeHTMLControl = new MarqueeHTMLControl();
             myMarqueeHTMLControl.SetTextMessage((string)myData["text"]);
             myMarqueeHTMLControl.SetFontColor((string)myData["color"]);
+            myMarqueeHTMLControl.SetFontFamily((string)myData["font"]);
+            myMarqueeHTMLControl.SetFontWeight((string)myData["textstyle"]);
 
             if (myData.ContainsKey("text_shadow") && (int)myData["text_shadow"] == 1)
             {
@@ -3281,6 +3285,7 @@ namespace Brivevex
             myImageControl.setMetadata(myData);
             if (myData["image"] == null)
             {
+                myImageControl.SetValue(TagProperty, myBlockDetail);
                 return myImageControl;
             }
 
@@ -3584,7 +3589,7 @@ namespace Brivevex
                 
                 JsonObject myCampaign = repeatingCampaigns[i]["campaign"] as JsonObject;
                 
-                if (DateTime.Compare(date, startDate) <= 0)
+                if (DateTime.Compare(date, startDate) >= 0 && DateTime.Compare(date, endDate) <= 0)
                 {
                     if ((string)repeatingCampaigns[i]["type"] == "weekly" && !(($"{repeatingCampaigns[i]["dow_string"]}").IndexOf(dayOfWeekNumber.ToString()) > -1))
                     {
@@ -3661,7 +3666,7 @@ namespace Brivevex
             var campaignFileResource = ResourceFileHelper.checkCampaignFiles(targetCampaign, BrivevexConfig.GetAllCachedResourceFiles(), isCheckLocalFile, this.dictTypeOfRemoteFiles, null, this.filesToDownload);
             this.dictTypeOfRemoteFiles = campaignFileResource.dictTypeOfRemoteFiles;
             this.filesToDownload = campaignFileResource.filesToDownload;
-            this.dictCampaignFiles.Add(campaignFileResource.campaign_uuid, campaignFileResource.fileList);
+            if (!this.dictCampaignFiles.ContainsKey(campaignFileResource.campaign_uuid)) this.dictCampaignFiles.Add(campaignFileResource.campaign_uuid, campaignFileResource.fileList);
         }
 
         private async void startDownloadFile()

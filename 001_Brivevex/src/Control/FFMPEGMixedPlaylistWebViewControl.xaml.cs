@@ -85,10 +85,13 @@ namespace Brivevex.Control
         /// </summary>
         private void CheckVideoPlayingState_Elapsed(object sender, System.Timers.ElapsedEventArgs e)
         {
-            if (myVideo.Visibility == Visibility.Visible && !myVideo.IsPlaying && myVideo.IsOpen)
+            Dispatcher.Invoke(new Action(() =>
             {
-                myVideo.Play();
-            }
+                if (myVideo.Visibility == Visibility.Visible && !myVideo.IsPlaying && myVideo.IsOpen)
+                {
+                    myVideo.Play();
+                }
+            }));
         }
 
         /// <summary>
@@ -204,9 +207,9 @@ namespace Brivevex.Control
             }
 
             // START INSERT LOG
-            if (currentMediaIndex > -1)
+            if (currentMediaIndex - 1 > -1)
             {
-                if (mixedMediaItems != null && mixedMediaItems.Count > currentMediaIndex)
+                if (mixedMediaItems != null && mixedMediaItems.Count > currentMediaIndex - 1)
                 {
                     if (tsStartShowing > -1)
                     {
@@ -220,8 +223,8 @@ namespace Brivevex.Control
                         if (duration > 0)
                         {
                             // At this point currentMediaIndex has already been incremented, so
-                            // this reads the entry at the new index.
-                            MixedMedia content = (MixedMedia)mixedMediaItems[currentMediaIndex];
+                            // the entry just shown is the one before it.
+                            MixedMedia content = (MixedMedia)mixedMediaItems[currentMediaIndex - 1];
                             AdsDisplayReport tmpAdsDisplayReport = new AdsDisplayReport(content.content_uuid, content.content_name, tsStartShowing, tsEndShowing, (int)Math.Round(duration / 1000.0f));
 
                             AdsDisplayReport.insert(tmpAdsDisplayReport);

@@ -66,10 +66,10 @@ namespace Brivevex.Control
             dataVideo = new string[videoprogram.Count];
             for(int i = 0; i < videoprogram.Count; i++)
             {
-                // Entries whose src was never downloaded stay null but keep their index. Playback
+                // Entries whose URL was never downloaded stay null but keep their index. Playback
                 // skips them, so slot positions always match the program order.
-                if (!cachedDownloadFile.ContainsKey((string)videoprogram[i]["src"])) continue;
-                dataVideo[i] = BrivevexConfig.LOCAL_DIRECTORY + cachedDownloadFile[(string)videoprogram[i]["src"]];
+                if (!cachedDownloadFile.ContainsKey((string)videoprogram[i])) continue;
+                dataVideo[i] = BrivevexConfig.LOCAL_DIRECTORY + cachedDownloadFile[(string)videoprogram[i]];
                 Console.WriteLine("URL: " + dataVideo[i]);
             }
         }

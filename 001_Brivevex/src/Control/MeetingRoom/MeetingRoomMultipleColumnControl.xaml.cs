@@ -102,9 +102,9 @@ namespace Brivevex.Control.MeetingRoom
             subtitleFontSize = baseFontSize - 3;
             agendaFontSize = baseFontSize;
 
-            // The threshold is tested on the configured fontSize, not on baseFontSize, so a
-            // configured size below 11 pins the room label at 6 whatever the width.
-            if ((fontSize - 5) < 6)
+            // The threshold is tested on baseFontSize, so a base size below 11 pins the room
+            // label at 6.
+            if ((baseFontSize - 5) < 6)
             {
                 roomFontSize = 6;
             }
@@ -137,6 +137,7 @@ namespace Brivevex.Control.MeetingRoom
                 Application.Current.Dispatcher.Invoke(new System.Action(() =>
                 {
                     filterAgendaAndShow();
+                    lvMeetingRoom.GetBindingExpression(ListView.ItemsSourceProperty).UpdateTarget();
                 }));
 
             }
@@ -360,7 +361,7 @@ namespace Brivevex.Control.MeetingRoom
 
         /// <summary>
         /// Bound by the ListView. A new list is assigned on each refresh without change
-        /// notification.
+        /// notification, so CheckAndRefreshData updates the binding target itself.
         /// </summary>
         public List<MeetingRoomAgenda> MeetingRoomAgenda { get { return showingAgendas; } }
 

@@ -95,9 +95,9 @@ namespace Brivevex.Control.MeetingRoom
             subtitleFontSize = baseFontSize - 1;
             agendaFontSize = baseFontSize - 3;
 
-            // A configured fontSize under 11 fixes the room label at 6; otherwise the label is
+            // A base size under 11 fixes the room label at 6; otherwise the label is
             // five points below the base size.
-            if ((fontSize - 5) < 6)
+            if ((baseFontSize - 5) < 6)
             {
                 roomFontSize = 6;
             }
@@ -371,9 +371,8 @@ namespace Brivevex.Control.MeetingRoom
                 txtDate.Foreground = (System.Windows.Media.Brush)bc.ConvertFrom(cAgenda.dateColor);
 
 
-                // The room label is always collapsed after being filled, so its text and colours
-                // never appear.
-                txtRoom.Visibility = Visibility.Collapsed;
+                // The room label is shown only when the agendas come from more than one room.
+                txtRoom.Visibility = cAgenda.isMultipleRoom ? Visibility.Visible : Visibility.Collapsed;
                 txtTitle.Visibility = Visibility.Visible;
                 txtDate.Visibility = Visibility.Visible;
             }

@@ -105,6 +105,7 @@ namespace Brivevex.Control.MeetingRoom
                 // dispatcher before the bound list is replaced.
                 Application.Current.Dispatcher.Invoke(new Action(() => {
                     filterAgendaAndShow();
+                    lvMeetingRoom.GetBindingExpression(ListView.ItemsSourceProperty).UpdateTarget();
                 }));
             }
         }
@@ -303,8 +304,8 @@ namespace Brivevex.Control.MeetingRoom
 
 
         /// <summary>
-        /// A new list is assigned on each rebuild without a change notification, so the ListView
-        /// keeps the list it first bound.
+        /// A new list is assigned on each rebuild without a change notification, so
+        /// CheckAndRefreshData updates the ListView's binding target itself.
         /// </summary>
         public List<MeetingRoomAgenda> MeetingRoomAgenda => this.showingAgendas;
 
