@@ -156,6 +156,19 @@ namespace Brivevex.Tests
         }
 
         [Fact]
+        public async Task a_screenshot_is_uploaded_base64_encoded()
+        {
+            saveVerifiedPlayer();
+            string path = BrivevexConfig.LOCAL_DIRECTORY + "screenshot.JPG";
+            System.IO.File.WriteAllBytes(path, new byte[] { 0xFF, 0xD8, 0xFF, 0xD9 });
+
+            Assert.Null(await Player.uploadScreenshot(path));
+            Assert.Equal("/index.php/api/service/v3/player/uploadScreenshot", server.requests[0].Key);
+            Assert.Equal("/9j/2Q==", server.requests[0].Value["screenshot"]);
+            Assert.Equal("token-1", server.requests[0].Value["access_token"]);
+        }
+
+        [Fact]
         public async Task the_server_setting_moves_later_calls_to_the_new_host()
         {
             using (TestServer other = new TestServer(path => "{\"status\":1}"))
