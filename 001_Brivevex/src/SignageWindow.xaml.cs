@@ -151,7 +151,7 @@ namespace Brivevex
 
                 this.checkAndUpdateDefaultCampaign();
                 cachedDownloadFile = BrivevexConfig.GetAllCachedResourceFiles();
-                if (!BrivevexConfig.API_HOSTNAME.StartsWith("https://app.signage.example"))
+                if (!BrivevexConfig.API_HOSTNAME.StartsWith(BrivevexConfig.API_HOSTNAME_CLOUD))
                 {
                     autoCaptureScreenTimer = new System.Timers.Timer();
                     autoCaptureScreenTimer.Elapsed += AutoCaptureScreenTimer_Elapsed;
@@ -230,6 +230,7 @@ namespace Brivevex
         private void startShow()
         {
             _checkStandbyDuration();
+            if (!this.IsVisible) return;
 
             secondStartStamp = DateTime.Now.Second;
             this.initMyGridSize();
@@ -1530,7 +1531,7 @@ namespace Brivevex
                 }
                 else
                 {
-                    return (this.rootGrid.ActualHeight / this.screenRatioHeight) * ratio;
+                    return (this.rootGrid.ActualWidth / this.screenRatioWidth) * ratio;
                 }
             }
             else
@@ -1600,6 +1601,7 @@ namespace Brivevex
                     cumulativeSecond = 0;
                     layoutIndex = boundaryLayout-1;
                 }
+                cumulativeSecond = layoutIndex == 0 ? 0 : this.dictCumulativeLayout["layout-id-" + (layoutIndex - 1)];
 
                 if (boundaryLayout > 1)
                 {
@@ -1642,6 +1644,7 @@ namespace Brivevex
                     cumulativeSecond = 0;
                     layoutIndex = boundaryLayout - 1;
                 }
+                cumulativeSecond = layoutIndex == 0 ? 0 : this.dictCumulativeLayout["layout-id-" + (layoutIndex - 1)];
 
                 if (boundaryLayout > 1)
                 {

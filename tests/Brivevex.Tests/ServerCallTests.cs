@@ -81,12 +81,14 @@ namespace Brivevex.Tests
             replies["checkCampaign"] = campaignData;
 
             var first = await Player.sendCheckCampaign("{}");
+            Assert.Equal(campaignData, BrivevexConfig.CURRENT_CAMPAIGN_DATA);
+            BrivevexConfig.updateCampaignData(campaignData.Replace("\"c1\"", "\"permanent\""));
             var second = await Player.sendCheckCampaign("{}");
 
             Assert.Null(first.error);
             Assert.True(first.isUpdated);
             Assert.False(second.isUpdated);
-            Assert.Equal(campaignData, BrivevexConfig.CURRENT_CAMPAIGN_DATA);
+            Assert.Contains("\"permanent\"", BrivevexConfig.CURRENT_CAMPAIGN_DATA);
             Assert.Equal("token-1", server.requests[0].Value["access_token"]);
             Assert.Equal(1, BrivevexConfig.isEnableAdsReport);
             Assert.Equal("http://ads.test/report", BrivevexConfig.adsReportServer);
@@ -94,7 +96,7 @@ namespace Brivevex.Tests
 
             BrivevexConfig.CURRENT_CAMPAIGN_DATA = "";
             BrivevexConfig.checkCachedDeviceInfo();
-            Assert.Equal(campaignData, BrivevexConfig.CURRENT_CAMPAIGN_DATA);
+            Assert.Contains("\"permanent\"", BrivevexConfig.CURRENT_CAMPAIGN_DATA);
             Assert.Equal("p2", BrivevexConfig.player.uuid);
         }
 

@@ -37,7 +37,7 @@ namespace Brivevex.Control
             myMediaElement.MediaFailed += MyMediaElement_MediaFailed1;
 
             // The timer polls every 500 ms and resumes playback whenever media is open but not
-            // playing. It runs on a thread-pool thread, not the UI thread.
+            // playing. It runs on a thread-pool thread, so the check goes through the Dispatcher.
             checkVideoPlayingState = new System.Timers.Timer();
             checkVideoPlayingState.Elapsed += CheckVideoPlayingState_Elapsed;
             checkVideoPlayingState.Interval = 500;
@@ -51,10 +51,13 @@ namespace Brivevex.Control
 
         private void CheckVideoPlayingState_Elapsed(object sender, ElapsedEventArgs e)
         {
-            if (!myMediaElement.IsPlaying && myMediaElement.IsOpen)
+            Dispatcher.Invoke(new Action(() =>
             {
-                myMediaElement.Play();
-            }
+                if (!myMediaElement.IsPlaying && myMediaElement.IsOpen)
+                {
+                    myMediaElement.Play();
+                }
+            }));
         }
 
         private void MyMediaElement_MediaReady(object sender, EventArgs e)

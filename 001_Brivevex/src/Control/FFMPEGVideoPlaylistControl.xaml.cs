@@ -56,14 +56,17 @@ namespace Brivevex.Control
 
         private void CheckVideoPlayingState_Elapsed(object sender, ElapsedEventArgs e)
         {
-            if (!myMediaElement.IsPlaying && myMediaElement.IsOpen)
+            Dispatcher.Invoke(new Action(() =>
             {
-                myMediaElement.Play();
-            }
+                if (!myMediaElement.IsPlaying && myMediaElement.IsOpen)
+                {
+                    myMediaElement.Play();
+                }
+            }));
         }
 
         /// <summary>
-        /// This flag is never set true in this class, so the Loaded handler returns right away.
+        /// Set when the first entry is missing before the control is in a window.
         /// </summary>
         bool isWaitingToGetWindowForOpenMainWindow = false;
         private void VideoPlaylistControl_Loaded(object sender, RoutedEventArgs e)
@@ -142,9 +145,8 @@ namespace Brivevex.Control
 
 
 
-            // A missing entry at position 0 hands control to the main window, or does nothing if
-            // the control is not in a window yet. A missing entry at any other position is
-            // skipped.
+            // A missing entry at position 0 hands control to the main window, at once or once the
+            // control is loaded into one. A missing entry at any other position is skipped.
             if (this.dataVideo[this.currentDataVideo] == null)
             {
                 if (this.currentDataVideo == 0)
@@ -152,6 +154,7 @@ namespace Brivevex.Control
                     SignageWindow signageWindow = (SignageWindow)Window.GetWindow(this);
                     if (signageWindow == null)
                     {
+                        isWaitingToGetWindowForOpenMainWindow = true;
                         return;
                     }
                     signageWindow.openMainWindow();

@@ -163,6 +163,17 @@ namespace Brivevex.Control
             myMediaElement.Close();
             myMediaElement.Source = null;
 
+            // The showing is reported as the FFmpeg video control reports it.
+            if (BrivevexConfig.isEnableAdsReport == 1 && mMetadata != null && tsStartShowing > -1)
+            {
+                long tsEndShowing = (long)(DateTime.Now.Subtract(new DateTime(1970, 1, 1)).TotalMilliseconds - TimeZoneInfo.Local.GetUtcOffset(DateTime.UtcNow).TotalMilliseconds);
+                long duration = tsEndShowing - tsStartShowing;
+                if (duration > 0)
+                {
+                    Models.AdsDisplayReport.insert(new Models.AdsDisplayReport((string)mMetadata["content_uuid"], (string)mMetadata["content_name"], tsStartShowing, tsEndShowing, (int)Math.Round((float)duration / 1000)));
+                }
+            }
+
             // Second attempt at deleting a failed file, made after Close and a null Source have
             // released the player's hold on it.
             if (isFileCorrupted && File.Exists(filePath))

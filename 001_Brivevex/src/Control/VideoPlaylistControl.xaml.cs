@@ -102,11 +102,10 @@ namespace Brivevex.Control
             {
                 if (currentDataVideo == 0)
                 {
-                    // GetWindow returns null before the control is attached. Returning here leaves
-                    // the request unhandled, because isWaitingToGetWindowForOpenMainWindow is
-                    // never set to true in this class.
+                    // GetWindow returns null before the control is attached; the Loaded handler
+                    // then makes the request.
                     SignageWindow signageWindow = (SignageWindow)Window.GetWindow(this);
-                    if (signageWindow == null) return;
+                    if (signageWindow == null) { isWaitingToGetWindowForOpenMainWindow = true; return; }
                     signageWindow.openMainWindow();
                 }
                 else nextVideo();

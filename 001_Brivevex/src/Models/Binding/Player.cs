@@ -45,9 +45,15 @@ namespace Brivevex.Models.Binding
         public string web_engine { get; set; }
 
         /// <summary>
-        /// Asks the server for the player's campaign data. New data is stored and flagged with
-        /// isUpdated; the player in it is saved. A refusal or a failed request comes back in
-        /// error.
+        /// The last campaign data the server sent. The stored copy is not compared, because the
+        /// player rewrites it when a permanent campaign starts.
+        /// </summary>
+        private static string lastCampaignData;
+
+        /// <summary>
+        /// Asks the server for the player's campaign data. Data that differs from the last reply
+        /// is stored and flagged with isUpdated; the player in it is saved. A refusal or a failed
+        /// request comes back in error.
         /// </summary>
         public static Task<CheckCampaignResp> checkCampaign(string currentCampaignUUID)
         {
@@ -70,8 +76,9 @@ namespace Brivevex.Models.Binding
                 BrivevexConfig.updatePlayer(player);
             }
 
-            if (response.Content != BrivevexConfig.CURRENT_CAMPAIGN_DATA)
+            if (response.Content != lastCampaignData)
             {
+                lastCampaignData = response.Content;
                 BrivevexConfig.updateCampaignData(response.Content);
                 checkCampaignResp.isUpdated = true;
             }
