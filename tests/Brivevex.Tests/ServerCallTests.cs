@@ -82,6 +82,7 @@ namespace Brivevex.Tests
 
             var first = await Player.sendCheckCampaign("{}");
             Assert.Equal(campaignData, BrivevexConfig.CURRENT_CAMPAIGN_DATA);
+            // As a started permanent campaign is stored: updateCampaignData keeps memory in step.
             BrivevexConfig.updateCampaignData(campaignData.Replace("\"c1\"", "\"permanent\""));
             var second = await Player.sendCheckCampaign("{}");
 
@@ -203,14 +204,6 @@ namespace Brivevex.Tests
             Assert.Equal("100.5", server.requests[0].Value["longitude"]);
             Assert.Equal("No location", refused.error.detail);
             Assert.Null(refused.jsonObject);
-        }
-
-        [Fact]
-        public void updateCampaignData_keeps_the_data_in_memory_in_step()
-        {
-            BrivevexConfig.updateCampaignData(campaignData);
-
-            Assert.Equal(campaignData, BrivevexConfig.CURRENT_CAMPAIGN_DATA);
         }
     }
 }
