@@ -134,7 +134,7 @@ namespace Brivevex.Control
         }
 
         // Method play next media
-        protected void nextMedia()
+        private void nextMedia()
         {
             currentMediaIndex++;
 
@@ -296,22 +296,20 @@ namespace Brivevex.Control
         }
 
         // Method play website
-        private protected virtual void playWebsite(MixedMedia mixedMediaItem)
+        private void playWebsite(MixedMedia mixedMediaItem)
         {
             System.Console.WriteLine("PLAYING NEXT WEBSITE");
             try { 
                 System.Console.WriteLine("SOURCE: " + mixedMediaItem.source);
                 Uri webSiteSource = new Uri(mixedMediaItem.source, UriKind.Absolute);
 
-                myWebBrowser.Navigate(webSiteSource);
+                showWebsite(webSiteSource);
                 // website_time is in seconds and follows the same positive-interval rule as the
                 // image timer.
                 websiteTimer = new System.Timers.Timer(mixedMediaItem.website_time * 1000);
                 websiteTimer.Elapsed += new ElapsedEventHandler(OnWebsiteEnd);
                 websiteTimer.AutoReset = false;
                 websiteTimer.Enabled = true;
-
-                myWebBrowser.Visibility = Visibility.Visible;
 
                 myImage.Visibility = Visibility.Hidden;
                 myImage.Source = null;
@@ -367,10 +365,27 @@ namespace Brivevex.Control
             System.Console.WriteLine("ON WEBSITE END");
             Dispatcher.Invoke(() =>
             {
-                myWebBrowser.Navigate("about:blank");
-                myWebBrowser.Visibility = Visibility.Hidden;
+                hideWebsite();
                 nextMedia();
             });
+        }
+
+        /// <summary>
+        /// Shows a web item; MixedPlaylistWebViewControl shows it in WebView2 instead.
+        /// </summary>
+        protected virtual void showWebsite(Uri source)
+        {
+            myWebBrowser.Navigate(source);
+            myWebBrowser.Visibility = Visibility.Visible;
+        }
+
+        /// <summary>
+        /// Blanks and hides the page when its time is up.
+        /// </summary>
+        protected virtual void hideWebsite()
+        {
+            myWebBrowser.Navigate("about:blank");
+            myWebBrowser.Visibility = Visibility.Hidden;
         }
 
         // Method set background color
