@@ -1,4 +1,3 @@
-using Brivevex.Models;
 using System;
 using System.Windows;
 using System.Windows.Media;
@@ -43,17 +42,7 @@ namespace Brivevex.Control.Slideshow
                                          new PropertyPath(Image.OpacityProperty));
             storyBrdHide.Completed += delegate (object sender, EventArgs e)
             {
-                // The picture's showing is reported as the other slideshows report it.
-                if (BrivevexConfig.isEnableAdsReport == 1 && mSlideshowMetadata != null && mSlideshowMetadata.Length > currentDataImage && tsStartShowing > -1)
-                {
-                    long tsEnd = (long)((DateTime.Now.Subtract(new DateTime(1970, 1, 1))).TotalMilliseconds - TimeZoneInfo.Local.GetUtcOffset(DateTime.UtcNow).TotalMilliseconds);
-                    long tsDurationMilis = tsEnd - tsStartShowing;
-                    if (tsDurationMilis > 0)
-                    {
-                        AdsDisplayReport.insert(new AdsDisplayReport(mSlideshowMetadata[currentDataImage]["content_uuid"], mSlideshowMetadata[currentDataImage]["content_name"], tsStartShowing, tsEnd, (int)Math.Round((float)(tsDurationMilis / 1000f))));
-                    }
-                    tsStartShowing = -1;
-                }
+                reportShowing();
 
                 DoubleAnimation dblAnimX = new DoubleAnimation();
                 dblAnimX.From = 0;

@@ -237,8 +237,15 @@ namespace Brivevex.Control.Slideshow
             isAlreadyUnloaded = true;
 
             // This reports the slide that was on screen when the control was unloaded.
-            // tsStartShowing is -1 when no slide is currently being timed, which avoids a second
-            // report.
+            reportShowing();
+        }
+
+        /// <summary>
+        /// Reports the showing of the current slide. tsStartShowing is -1 when no slide is
+        /// currently being timed, which avoids a second report.
+        /// </summary>
+        protected void reportShowing()
+        {
             if (BrivevexConfig.isEnableAdsReport == 1
                 && mSlideshowMetadata != null && mSlideshowMetadata.Length > currentDataImage
                 && tsStartShowing > -1)
