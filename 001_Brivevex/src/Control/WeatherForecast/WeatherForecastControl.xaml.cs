@@ -56,6 +56,11 @@ namespace Brivevex.Control.WeatherForecast
         protected TextBlock txtMinTemp4 = newTextBlock();
         protected TextBlock txtMinTemp5 = newTextBlock();
 
+        private TextBlock[] txtDays => new[] { txtDay1, txtDay2, txtDay3, txtDay4, txtDay5 };
+        private TextBlock[] txtMaxTemps => new[] { txtMaxTemp1, txtMaxTemp2, txtMaxTemp3, txtMaxTemp4, txtMaxTemp5 };
+        private TextBlock[] txtMinTemps => new[] { txtMinTemp1, txtMinTemp2, txtMinTemp3, txtMinTemp4, txtMinTemp5 };
+        private Image[] imgWeathers => new[] { imgWeather1, imgWeather2, imgWeather3, imgWeather4, imgWeather5 };
+
         public WeatherForecastControl()
         {
             InitializeComponent();
@@ -103,10 +108,6 @@ namespace Brivevex.Control.WeatherForecast
             txtCurrentDesc.Text = (string)data["current"]["description"];
             imgCurrentWeather.Source = new BitmapImage(new Uri((string)data["current"]["icon"], UriKind.Absolute));
 
-            TextBlock[] txtDays = { txtDay1, txtDay2, txtDay3, txtDay4, txtDay5 };
-            TextBlock[] txtMaxTemps = { txtMaxTemp1, txtMaxTemp2, txtMaxTemp3, txtMaxTemp4, txtMaxTemp5 };
-            TextBlock[] txtMinTemps = { txtMinTemp1, txtMinTemp2, txtMinTemp3, txtMinTemp4, txtMinTemp5 };
-            Image[] imgWeathers = { imgWeather1, imgWeather2, imgWeather3, imgWeather4, imgWeather5 };
             for (int i = 0; i < 5; i++)
             {
                 JsonValue day = data["forecast"][i];
@@ -140,18 +141,12 @@ namespace Brivevex.Control.WeatherForecast
             this.Foreground = (Brush)converter.ConvertFrom("#" + color);
 
             Brush maxBrush = (Brush)converter.ConvertFrom("#" + maxColor);
-            txtMaxTemp1.Foreground = maxBrush;
-            txtMaxTemp2.Foreground = maxBrush;
-            txtMaxTemp3.Foreground = maxBrush;
-            txtMaxTemp4.Foreground = maxBrush;
-            txtMaxTemp5.Foreground = maxBrush;
-
             Brush minBrush = (Brush)converter.ConvertFrom("#" + minColor);
-            txtMinTemp1.Foreground = minBrush;
-            txtMinTemp2.Foreground = minBrush;
-            txtMinTemp3.Foreground = minBrush;
-            txtMinTemp4.Foreground = minBrush;
-            txtMinTemp5.Foreground = minBrush;
+            for (int i = 0; i < 5; i++)
+            {
+                txtMaxTemps[i].Foreground = maxBrush;
+                txtMinTemps[i].Foreground = minBrush;
+            }
         }
 
         public void SetFontFamily(string fontFamilyName)
