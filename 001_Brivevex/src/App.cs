@@ -10,7 +10,7 @@ namespace Brivevex
     public partial class App : Application
     {
         /// <summary>
-        /// Checks the FFmpeg files before the window named by StartupUri opens, so the media
+        /// Checks the FFmpeg files before StartupUri names the main window, so the media
         /// element never runs without its native libraries.
         /// </summary>
         protected override void OnStartup(StartupEventArgs e)
@@ -59,14 +59,15 @@ namespace Brivevex
                     {
                         Application.Current.Shutdown();
                     }
-                    // Returning before base.OnStartup keeps the main window from being created
-                    // after shutdown is requested.
+                    // No StartupUri is set on this path, so no main window is created after
+                    // shutdown is requested.
                     return;
                 }
             }
             
             // On 32-bit Windows the check is skipped and startup goes ahead without loading
-            // FFmpeg.
+            // FFmpeg. The page sits under src/ in the build's resources.
+            StartupUri = new Uri("src/MainWindow.xaml", UriKind.Relative);
             base.OnStartup(e);
         }
     }
