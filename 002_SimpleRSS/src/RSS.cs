@@ -104,11 +104,14 @@ namespace SimpleRSS
                                 _feedlist.Add(feed);
                             else
                             {
-                                // Once the target slot passes the end of the list, _otherweight
-                                // stops growing, so every remaining item of this feed is appended
+                                // Once the target slot passes the end of the list, it is kept
+                                // past the end, so every remaining item of this feed is appended
                                 // in order.
                                 if (_otherweight > _feedlist.Count)
+                                {
                                     _feedlist.Add(feed);
+                                    _otherweight = _feedlist.Count + 1;
+                                }
                                 else
                                 {
                                     // Each insert shifts later items right, so stepping by _weight

@@ -1,6 +1,6 @@
 // Stand-in for System.Windows.Interactivity (Blend SDK behaviors), which no registry here
 // serves. Small enough to work for real: a behavior added to an element's collection is
-// attached to that element at once.
+// attached to that element at once, and detached when it is removed.
 using System.Collections.ObjectModel;
 
 namespace System.Windows.Interactivity
@@ -8,6 +8,8 @@ namespace System.Windows.Interactivity
     public abstract class Behavior : DependencyObject
     {
         internal abstract void Attach(DependencyObject associatedObject);
+
+        internal abstract void Detach();
     }
 
     public abstract class Behavior<T> : Behavior where T : DependencyObject
@@ -22,6 +24,11 @@ namespace System.Windows.Interactivity
         {
             AssociatedObject = (T)associatedObject;
             OnAttached();
+        }
+
+        internal override void Detach()
+        {
+            AssociatedObject = null;
         }
     }
 
@@ -38,6 +45,12 @@ namespace System.Windows.Interactivity
         {
             base.InsertItem(index, item);
             item.Attach(associatedObject);
+        }
+
+        protected override void RemoveItem(int index)
+        {
+            this[index].Detach();
+            base.RemoveItem(index);
         }
     }
 

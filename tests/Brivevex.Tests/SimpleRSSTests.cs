@@ -31,11 +31,11 @@ namespace Brivevex.Tests
         }
 
         [Fact]
-        public void getFeeds_interleaves_the_second_feed_into_the_first()
+        public void getFeeds_interleaves_the_second_feed_into_the_first_and_appends_the_rest_in_order()
         {
-            List<feed> feeds = RSS.getFeeds(new List<string> { writeFeed("A", 3), writeFeed("B", 3) });
+            List<feed> feeds = RSS.getFeeds(new List<string> { writeFeed("A", 3), writeFeed("B", 5) });
 
-            Assert.Equal(new[] { "A1", "B1", "A2", "B2", "A3", "B3" }, feeds.Select(f => f.title));
+            Assert.Equal(new[] { "A1", "B1", "A2", "B2", "A3", "B3", "B4", "B5" }, feeds.Select(f => f.title));
         }
 
         [Fact]

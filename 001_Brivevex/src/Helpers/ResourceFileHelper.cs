@@ -256,7 +256,7 @@ namespace Brivevex.Helpers
             else if ((string)targetCampaign["layouts"][i]["blocks"][j]["timelines"][x]["feature_name"] == "marquee" || (string)targetCampaign["layouts"][i]["blocks"][j]["timelines"][x]["feature_name"] == "message" ||
                 (string)targetCampaign["layouts"][i]["blocks"][j]["timelines"][x]["feature_name"] == "htmleditor" || (string)targetCampaign["layouts"][i]["blocks"][j]["timelines"][x]["feature_name"] == "weather_forecast"
           || (string)targetCampaign["layouts"][i]["blocks"][j]["timelines"][x]["feature_name"] == "building_directory" || (string)targetCampaign["layouts"][i]["blocks"][j]["timelines"][x]["feature_name"] == "meeting_room"
-          || (string)targetCampaign["layouts"][i]["blocks"][j]["timelines"][x]["feature_name"] == "datetime")
+          || (string)targetCampaign["layouts"][i]["blocks"][j]["timelines"][x]["feature_name"] == "datetime" || (string)targetCampaign["layouts"][i]["blocks"][j]["timelines"][x]["feature_name"] == "rssfeed_scrolling")
 
                         {
                             string jsondata = (string)targetCampaign["layouts"][i]["blocks"][j]["timelines"][x]["jsondata"];
