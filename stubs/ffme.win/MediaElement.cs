@@ -55,9 +55,14 @@ namespace Unosquare.FFME
             set { player.Position = value; }
         }
 
+        /// <summary>
+        /// Opens the media without playing it, as FFME does: WPF's player in manual mode opens a
+        /// new source only once asked for a state, and MediaReady follows its MediaOpened.
+        /// </summary>
         public void Open(Uri source)
         {
             player.Source = source;
+            player.Pause();
         }
 
         public void Play()
