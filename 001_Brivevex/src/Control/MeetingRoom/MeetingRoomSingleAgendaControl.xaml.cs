@@ -340,10 +340,14 @@ namespace Brivevex.Control.MeetingRoom
                 txtSubtitle.Text = cAgenda.subtitle;
                 txtDate.Text = cAgenda.agendaDateTime;
 
-                txtRoom.FontFamily = fontFamily;
-                txtTitle.FontFamily = fontFamily;
-                txtSubtitle.FontFamily = fontFamily;
-                txtDate.FontFamily = fontFamily;
+                // A null font cannot be set on a TextBlock, so the inherited font stays.
+                if (fontFamily != null)
+                {
+                    txtRoom.FontFamily = fontFamily;
+                    txtTitle.FontFamily = fontFamily;
+                    txtSubtitle.FontFamily = fontFamily;
+                    txtDate.FontFamily = fontFamily;
+                }
 
                 txtRoom.FontSize = roomFontSize;
                 txtTitle.FontSize = baseFontSize;
