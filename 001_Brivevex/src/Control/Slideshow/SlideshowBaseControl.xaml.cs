@@ -236,8 +236,10 @@ namespace Brivevex.Control.Slideshow
             // Setting this flag stops any later animation callbacks from loading new images.
             isAlreadyUnloaded = true;
 
-            // This reports the slide that was on screen when the control was unloaded.
+            // This reports the slide that was on screen when the control was unloaded. Without
+            // metadata, the storyboards that go on running afterwards report nothing more.
             reportShowing();
+            mSlideshowMetadata = null;
         }
 
         /// <summary>
