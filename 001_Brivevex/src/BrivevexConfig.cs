@@ -124,6 +124,7 @@ namespace Brivevex
             player = null;
             package = null;
             ACCESS_TOKEN = null;
+            Player.lastCampaignData = null;
 
             // Each step catches its own SQLiteException, so a failure in one statement does not
             // stop the ones after it.

@@ -99,6 +99,13 @@ namespace Brivevex.Tests
             BrivevexConfig.checkCachedDeviceInfo();
             Assert.Contains("\"permanent\"", BrivevexConfig.CURRENT_CAMPAIGN_DATA);
             Assert.Equal("p2", BrivevexConfig.player.uuid);
+
+            // After a reset and a new registration, the same reply is stored again.
+            BrivevexConfig.clearAllCached();
+            saveVerifiedPlayer();
+            Assert.True((await Player.sendCheckCampaign("{}")).isUpdated);
+            BrivevexConfig.checkCachedDeviceInfo();
+            Assert.Equal(campaignData, BrivevexConfig.CURRENT_CAMPAIGN_DATA);
         }
 
         [Fact]

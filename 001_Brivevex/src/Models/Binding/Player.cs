@@ -46,9 +46,10 @@ namespace Brivevex.Models.Binding
 
         /// <summary>
         /// The last campaign data the server sent. The stored copy is not compared, because the
-        /// player rewrites it when a permanent campaign starts.
+        /// player rewrites it when a permanent campaign starts. clearAllCached forgets it, so the
+        /// first reply after a reset is stored again.
         /// </summary>
-        private static string lastCampaignData;
+        internal static string lastCampaignData;
 
         /// <summary>
         /// Asks the server for the player's campaign data. Data that differs from the last reply
