@@ -815,7 +815,9 @@ namespace Brivevex
             try
             {
                 SignageWindow signage = new SignageWindow();
-                signage.Show();
+                // A signage window that found files missing has already closed itself and opened
+                // a new MainWindow.
+                if (!signage.isOpeningMainWindow) signage.Show();
                 Close();
             }
             catch (InvalidOperationException ioError)

@@ -46,6 +46,14 @@ namespace Brivevex
         System.Timers.Timer myTimer = null;
         System.Timers.Timer idleToAnotherSoftwareTimer = null;
         System.Timers.Timer adsReportTimer = null;
+        System.Timers.Timer myRefreshCampaignTimer = null;
+
+        /// <summary>
+        /// Set once this window hands over to a new MainWindow, which downloads what is missing.
+        /// Callers that go on after that (the minute check, the blocks of a layout, the window's
+        /// opener) open no second MainWindow and no longer play or show this closed window.
+        /// </summary>
+        public bool isOpeningMainWindow = false;
 
         Process objAnotherSoftwareProcess = null;
         string currentProcessName = null;
@@ -207,10 +215,11 @@ namespace Brivevex
 
         public void openMainWindow()
         {
-            if (!BrivevexConfig.IsConnectingToInternet())
+            if (isOpeningMainWindow || !BrivevexConfig.IsConnectingToInternet())
             {
                 return;
             }
+            isOpeningMainWindow = true;
 
             Console.WriteLine("OPEN MAIN WINDOW FUNCTION FIRE");
             Application.Current.Dispatcher.Invoke(new Action(() => {
@@ -248,7 +257,7 @@ namespace Brivevex
                 adsReportTimer.Enabled = true;
             }
 
-            var myRefreshCampaignTimer = new System.Timers.Timer(3600000);
+            myRefreshCampaignTimer = new System.Timers.Timer(3600000);
             myRefreshCampaignTimer.Elapsed += checkScheduleCampaign;
             myRefreshCampaignTimer.AutoReset = true;
             myRefreshCampaignTimer.Enabled = true;
@@ -256,6 +265,7 @@ namespace Brivevex
 
         private void forceChangeCurrentCampaignMain(JsonObject newCurrentCampaign)
         {
+            if (isOpeningMainWindow) return;
             this.currentCampaign = newCurrentCampaign;
             this.currentCampaignMain = this.currentCampaign;
             if (this.myTimer != null)
@@ -3353,6 +3363,12 @@ namespace Brivevex
             {
                 adsReportTimer.Dispose();
                 adsReportTimer = null;
+            }
+
+            if(myRefreshCampaignTimer != null)
+            {
+                myRefreshCampaignTimer.Dispose();
+                myRefreshCampaignTimer = null;
             }
 
             if(idleToAnotherSoftwareTimer != null)

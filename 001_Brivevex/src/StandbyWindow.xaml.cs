@@ -196,7 +196,8 @@ namespace Brivevex
                     GC.WaitForPendingFinalizers();
 
                     SignageWindow signageWindow = new SignageWindow();
-                    signageWindow.Show();
+                    // One that found files missing has already closed and opened a MainWindow.
+                    if (!signageWindow.isOpeningMainWindow) signageWindow.Show();
 
                     this.Close();
                 }));
