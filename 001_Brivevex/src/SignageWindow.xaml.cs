@@ -268,6 +268,9 @@ namespace Brivevex
             if (isOpeningMainWindow) return;
             this.currentCampaign = newCurrentCampaign;
             this.currentCampaignMain = this.currentCampaign;
+            // As openHomeCampaign does: links followed in the replaced campaign lead nowhere now.
+            this.campaignStacks = new List<HistoryCampaign>();
+            this.currentIdleInteractiveDuration = 0;
             if (this.myTimer != null)
             {
                 this.myTimer.Dispose();
