@@ -25,6 +25,11 @@ namespace Brivevex.Control
             InitializeComponent();
 
             PreviewMouseLeftButtonUp += (sender, args) => OnClick();
+            // WebView2 takes the mouse in its own window, so WPF sees no click on it: each page
+            // reports its clicks as a message instead, which raises Click for the block's link.
+            webView.NavigationCompleted += (sender, args) => webView.ExecuteScriptAsync(
+                "document.addEventListener('click', function () { window.chrome.webview.postMessage('click'); }, true);");
+            webView.WebMessageReceived += (sender, args) => OnClick();
         }
 
         /// <summary>
