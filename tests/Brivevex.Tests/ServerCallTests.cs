@@ -142,8 +142,9 @@ namespace Brivevex.Tests
         }
 
         [Fact]
-        public async Task ads_rows_are_sent_and_removed_up_to_the_last_id_sent()
+        public async Task ads_rows_are_sent_and_removed_up_to_the_last_id_the_server_took()
         {
+            replies["ads"] = "{\"lastID\":1}";
             BrivevexConfig.adsReportServer = server.url + "/ads";
             BrivevexConfig.adsReportAPIKey = "key-1";
             AdsDisplayReport.insert(new AdsDisplayReport("ad-1", "First", 1000, 6000, 5));
@@ -159,7 +160,7 @@ namespace Brivevex.Tests
             var sent = JsonConvert.DeserializeObject<List<Dictionary<string, object>>>(server.requests[0].Value["ads"]);
             Assert.Equal(new[] { "ad-1", "ad-2" }, sent.Select(r => (string)r["ad_uuid"]));
             Assert.Equal(5L, sent[0]["duration"]);
-            Assert.Equal(new[] { "ad-3" }, AdsDisplayReport.getAll().Select(r => r.ad_uuid));
+            Assert.Equal(new[] { "ad-2", "ad-3" }, AdsDisplayReport.getAll().Select(r => r.ad_uuid));
 
             replies["ads"] = "500 {}";
             Assert.NotNull((await Player.trackingAds()).error);

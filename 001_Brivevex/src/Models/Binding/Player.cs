@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Linq;
 using System.Threading.Tasks;
 using Brivevex.Helpers;
 using Brivevex.Models.RESTResponse;
@@ -113,8 +112,8 @@ namespace Brivevex.Models.Binding
         }
 
         /// <summary>
-        /// Sends every stored ads display row to the ads report server. lastID is the newest row
-        /// sent, which the caller may then delete.
+        /// Sends every stored ads display row to the ads report server. lastID is the newest row the
+        /// server says it took ("lastID" in its reply), which the caller may then delete.
         /// </summary>
         internal static async Task<AdsTrackingResp> trackingAds()
         {
@@ -126,7 +125,10 @@ namespace Brivevex.Models.Binding
 
             AdsTrackingResp adsTrackingResp = new AdsTrackingResp();
             adsTrackingResp.error = CoreModel.getError(response);
-            adsTrackingResp.lastID = reports.Count > 0 ? (int)reports.Last().id : 0;
+            if (adsTrackingResp.error == null)
+            {
+                adsTrackingResp.lastID = JsonConvert.DeserializeObject<AdsTrackingResp>(response.Content).lastID;
+            }
             return adsTrackingResp;
         }
 
