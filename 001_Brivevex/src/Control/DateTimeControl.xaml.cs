@@ -17,6 +17,7 @@ namespace Brivevex.Control
         private ScaleFontInsideBorderBehavior scaleFontBehavior;
         private string format = null;
         private bool isViewLoaded = false;
+        private System.Timers.Timer timer = null;
 
         public static readonly RoutedEvent ClickEvent = EventManager.RegisterRoutedEvent
             ("Click", RoutingStrategy.Bubble, typeof(RoutedEventHandler), typeof(DateTimeControl));
@@ -39,12 +40,12 @@ namespace Brivevex.Control
         }
 
         /// <summary>
-        /// Each call starts another timer that is never stopped, so call this once per control.
+        /// Starts the one-second timer, which Unloaded stops; call this once per control.
         /// </summary>
         public void BeginDateTime()
         {
             DisplayDateTimeOnLabel();
-            System.Timers.Timer timer = new System.Timers.Timer();
+            timer = new System.Timers.Timer();
             timer.Elapsed += DisplayDateTime;
             timer.Interval = 1000;
             timer.Enabled = true;
@@ -173,6 +174,18 @@ namespace Brivevex.Control
             {
                 this.isViewLoaded = true;
                 DisplayDateTimeOnLabel();
+            }
+        }
+
+        /// <summary>
+        /// The clock stops with its block, so blocks taken off the screen leave no timer running.
+        /// </summary>
+        private void UserControl_Unloaded(object sender, RoutedEventArgs e)
+        {
+            if (timer != null)
+            {
+                timer.Dispose();
+                timer = null;
             }
         }
     }
