@@ -124,6 +124,8 @@ namespace Brivevex
             {
                 this.currentCampaign = this.GetCurrentCampaign();
                 this.currentCampaignMain = this.currentCampaign;
+                // Handed over to a MainWindow: this window never shows, so it starts no timer.
+                if (isOpeningMainWindow) return;
                 string configStr = myJsonObject["data"]["config"].ToString().Replace("\\", "");
                 configStr = configStr.Substring(1, configStr.Length - 2);
                 try
