@@ -65,18 +65,25 @@ namespace SimpleRSS
         {
             var _feedlist = new List<feed>();
 
-            // The try wraps the whole loop, so an exception on one URL ends the loop and returns
-            // only the items gathered before it.
+            // A URL that cannot be loaded or parsed is skipped, so the other feeds are still read
+            // and merged as if it were not in the list.
             try
             {
                 int _weight = 1;
 
-                // _weight is the 1-based position of the URL, so the first feed fills the list in
-                // order and each later one is spread through it.
+                // _weight is the 1-based position of the feed read, so the first feed fills the
+                // list in order and each later one is spread through it.
                 foreach (var url in _RssFeedUrls)
                 {
                     XDocument _xdoc = new XDocument();
-                    _xdoc = XDocument.Load(url);
+                    try
+                    {
+                        _xdoc = XDocument.Load(url);
+                    }
+                    catch (Exception)
+                    {
+                        continue;
+                    }
                     var _feeds = from x in _xdoc.Descendants("item")
                                  select new
                                  {

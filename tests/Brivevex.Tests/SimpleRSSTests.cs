@@ -39,10 +39,12 @@ namespace Brivevex.Tests
         }
 
         [Fact]
-        public void an_unreadable_url_gives_an_empty_list()
+        public void an_unreadable_url_gives_an_empty_list_and_getFeeds_still_reads_the_other_feeds()
         {
             Assert.Empty(RSS.getFeed(Path.Combine(Path.GetTempPath(), "brivevex-missing.xml")));
             Assert.Empty(RSS.getFeeds(new List<string> { "http://127.0.0.1:9/none.xml" }));
+            List<feed> feeds = RSS.getFeeds(new List<string> { writeFeed("A", 2), "http://127.0.0.1:9/none.xml", writeFeed("C", 2) });
+            Assert.Equal(new[] { "A1", "C1", "A2", "C2" }, feeds.Select(f => f.title));
         }
     }
 }
