@@ -20,6 +20,7 @@ namespace Brivevex.Tests
             "{\"timelines\":[" + timeline("video_program", "{\"videoprogram\":[\"http://cdn.test/v1.mp4\",\"http://cdn.test/v2.mp4\"]}") + "," +
                 timeline("mixed_playlist", "{\"items\":[{\"type\":\"image\",\"src\":\"http://cdn.test/m1.png\"},{\"type\":\"video\",\"src\":\"http://cdn.test/v1.mp4\"},{\"type\":\"website\",\"src\":\"http://site.test/\"}]}") + "," +
                 timeline("message", "{\"text\":\"Hi\",\"fontObject\":{\"name\":\"Sans\",\"file\":\"http://cdn.test/sans.ttf\"}}") + "," +
+                timeline("datetime", "{\"format\":\"HH:mm\",\"fontObject\":null}") + "," + timeline("message", "{\"text\":\"no fontObject here\"}") + "," +
                 timeline("rssfeed_scrolling", "{\"url\":\"http://feed.test/rss\",\"fontObject\":{\"name\":\"Serif\",\"file\":\"http://cdn.test/serif.ttf\"}}") + "]}]}]}");
 
         [Fact]

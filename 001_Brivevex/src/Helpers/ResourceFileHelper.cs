@@ -264,9 +264,9 @@ namespace Brivevex.Helpers
                             var jsonData = obj as JsonObject;
                             
 
-                            // This tests the raw text for "fontObject". Only when it matches is
-                            // fontObject.file read from the parsed object.
-                            if (jsondata.Contains("fontObject"))
+                            // fontObject.file is read only when the parsed object holds a
+                            // fontObject with a file (a default font leaves fontObject null).
+                            if (jsonData.ContainsKey("fontObject") && jsonData["fontObject"] != null && jsonData["fontObject"].ContainsKey("file"))
                             {
                                 string remoteFile = (string)jsonData["fontObject"]["file"];
                                 if (isCheckLocalFile == true && !isExistsInCache(dictCachedFile, remoteFile))
