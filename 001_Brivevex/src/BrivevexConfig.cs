@@ -128,7 +128,7 @@ namespace Brivevex
 
             // Each step catches its own SQLiteException, so a failure in one statement does not
             // stop the ones after it.
-            SQLiteConnection sqLiteConnection = new SQLiteConnection ("Data Source=" + local_db_path);
+            using SQLiteConnection sqLiteConnection = new SQLiteConnection ("Data Source=" + local_db_path);
             sqLiteConnection.Open();
             
            using (var cmd = new SQLiteCommand(sqLiteConnection))
@@ -319,16 +319,17 @@ namespace Brivevex
                         }
                         else
                         {
-                            //Oops! We'll just delete the row from the local database, since file is not found.
+                            //Oops! We'll just delete this row from the local database, since its file is not found or its URL is cached already.
                             unknownFilesDeleteFromDB.Add(remoteURL);
 
                             // Runs on the same connection while the reader is still open.
                             using (var cmd2 = new SQLiteCommand(sqLiteConnection))
                                 {
-                                    cmd2.CommandText = "DELETE FROM DownloadCache where remote_url = @RemoteURL";
+                                    cmd2.CommandText = "DELETE FROM DownloadCache where remote_url = @RemoteURL and local_filename = @LocalFilename";
                                     cmd2.Prepare();
 
                                     cmd2.Parameters.AddWithValue("@RemoteURL", remoteURL);
+                                    cmd2.Parameters.AddWithValue("@LocalFilename", localFilename);
                                     try
                                     {
                                         cmd2.ExecuteNonQuery();
