@@ -1205,7 +1205,8 @@ namespace Brivevex
 
         private void renderBlock(string blockID, string feature, string jsondata, string link_campaign, string link_inside_layout_direction, int idle_interactive_duration, string idle_interactive_action, string software_path)
         {
-            for (int childrenIndex = 0; childrenIndex < this.myGrid.Children.Count; childrenIndex++)
+            bool isRendered = false;
+            for (int childrenIndex = 0; !isRendered && childrenIndex < this.myGrid.Children.Count; childrenIndex++)
             {
                 Application.Current.Dispatcher.Invoke(new Action(() => {
                     if (!(this.myGrid.Children[childrenIndex] is UserControl myUserControl)) return;
@@ -1213,6 +1214,7 @@ namespace Brivevex
                     if (myBlockDetail.ID == blockID)
                     {
                         this.myGrid.Children.Remove(myUserControl);
+                        isRendered = true;
                         this.renderTimeline(myBlockDetail, feature, jsondata, link_campaign, link_inside_layout_direction, idle_interactive_duration, idle_interactive_action, software_path);
                     }
                 }));
@@ -1385,6 +1387,8 @@ namespace Brivevex
                 this.Height = BrivevexConfig.player.screen_size_height;
             }
 
+            // No campaign and, offline, no hand-over to a MainWindow: there is nothing to play.
+            if (this.currentCampaign == null) return;
             this.KeepDictCumulative();
             startShow();
         }
@@ -3787,7 +3791,7 @@ namespace Brivevex
                 {
                     Console.WriteLine(err.ToString());
                 }
-                this.currentPositionFileDownloading--;
+                // Goes on with the next file; the next hourly check collects this one again.
                 downloadNextFile();
                 
             }
