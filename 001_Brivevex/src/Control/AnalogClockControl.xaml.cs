@@ -42,8 +42,8 @@ namespace Brivevex.Control
         {
             string script = "document.body.style.overflow ='hidden';";
             WebBrowser wb = (WebBrowser)sender;
-            // Hides the page's scrollbars once loading finishes, using the IE-specific execScript.
-            wb.InvokeScript("execScript", new Object[] { script, "JavaScript" });
+            // Hides the page's scrollbars once loading finishes, through eval, as IE11 mode has no execScript.
+            wb.InvokeScript("eval", new Object[] { script });
         }
 
         public void OnNavigated(object sender, NavigationEventArgs e)
@@ -146,8 +146,8 @@ namespace Brivevex.Control
 
         private void UserControl_Loaded(object sender, RoutedEventArgs e)
         {
-            // Scripts load from the working directory's JS folder, not the executable's folder.
-            string current = System.IO.Directory.GetCurrentDirectory();
+            // Scripts load from the JS folder beside the executable, whatever the working directory.
+            string current = AppDomain.CurrentDomain.BaseDirectory;
             string scriptsjs = System.IO.Path.Combine(current, "JS");
 
             string htmlstr = string.Empty;
@@ -160,7 +160,7 @@ namespace Brivevex.Control
             htmlstr += "<style type='text/css'>";
             // Size is fixed from ActualWidth and ActualHeight at load time, so later resizes are
             // not reflected.
-            htmlstr += "body, table { width: "+this.ActualWidth+"px; height: " + this.ActualHeight + "px; background: #" + this.bgColor + "; }";
+            htmlstr += "body, table { width: "+this.ActualWidth.ToString(System.Globalization.CultureInfo.InvariantCulture)+"px; height: " + this.ActualHeight.ToString(System.Globalization.CultureInfo.InvariantCulture) + "px; background: #" + this.bgColor + "; }";
             htmlstr += "td { vertical-align: middle; text-align: center; }";
             htmlstr += "</style>";
             Console.WriteLine(htmlstr);

@@ -103,6 +103,8 @@ namespace Brivevex.Control
         private void MyWebBrowser_LoadCompleted(object sender, System.Windows.Navigation.NavigationEventArgs e)
         {
             notifyInteractiveOccur();
+            // A document that is not HTML, such as a PDF in its viewer, has no script or links to set.
+            if (!(myWebBrowser.Document is mshtml.HTMLDocument)) return;
             // zoomLevel is a percentage, so 150 becomes the expression 150/100, which is 1.5. It
             // is applied after every page load because a new document resets the zoom.
             string Script = "document.body.style.zoom = " + zoomLevel.ToString() + "/100;";
