@@ -305,7 +305,7 @@ namespace Brivevex.Control
                 myWebBrowser.Visibility = Visibility.Hidden;
                 System.Console.WriteLine(" - REACH HERE");
             }
-            catch (NotSupportedException ex)
+            catch (Exception ex) when (ex is NotSupportedException || ex is FileNotFoundException)
             {
                 GC.Collect();
                 GC.WaitForPendingFinalizers();
@@ -350,7 +350,7 @@ namespace Brivevex.Control
                 myVideo.Close();
                 System.Console.WriteLine(" - REACH HERE");
             }
-            catch (NotSupportedException ex)
+            catch (Exception ex) when (ex is NotSupportedException || ex is UriFormatException)
             {
                 GC.Collect();
                 GC.WaitForPendingFinalizers();
@@ -381,12 +381,13 @@ namespace Brivevex.Control
         {
             System.Console.WriteLine("ON SLIDESHOW END");
             // The timer is nulled on the UI thread; a callback that fires after Unloaded cleared
-            // it does nothing.
+            // it, before or after this check, does nothing.
             if (imageSlideshowTimer != null)
             {
 
                 Dispatcher.Invoke(new Action(() =>
                 {
+                    if (imageSlideshowTimer == null) return;
                     imageSlideshowTimer.Stop();
                     imageSlideshowTimer = null;
 

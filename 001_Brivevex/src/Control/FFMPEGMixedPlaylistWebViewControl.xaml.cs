@@ -343,7 +343,7 @@ namespace Brivevex.Control
                 Console.WriteLine(" - REACH HERE");
 
             }
-            catch (NotSupportedException exception)
+            catch (Exception exception) when (exception is NotSupportedException || exception is FileNotFoundException)
             {
                 // Forcing collection and finalization lets released image objects let go of the
                 // file before nextMedia tries to delete it.
@@ -402,7 +402,7 @@ namespace Brivevex.Control
 
                 Console.WriteLine(" - REACH HERE");
             }
-            catch (NotSupportedException exception)
+            catch (Exception exception) when (exception is NotSupportedException || exception is UriFormatException)
             {
                 GC.Collect();
                 GC.WaitForPendingFinalizers();
@@ -465,7 +465,8 @@ namespace Brivevex.Control
 
         /// <summary>
         /// Blanks the page first and advances only when that navigation completes. The old page is
-        /// therefore gone before the next item is shown.
+        /// therefore gone before the next item is shown. Without a CoreWebView2 there is no page,
+        /// so it advances at once.
         /// </summary>
         private void OnWebsiteEnd(Object source, System.Timers.ElapsedEventArgs e)
         {
@@ -478,6 +479,10 @@ namespace Brivevex.Control
                 {
                     webView.CoreWebView2.Navigate(tmpBlankUri.AbsoluteUri);
                     webView.CoreWebView2.NavigationCompleted += CoreWebView2_NavigationCompleted;
+                }
+                else
+                {
+                    nextMedia();
                 }
             });
 

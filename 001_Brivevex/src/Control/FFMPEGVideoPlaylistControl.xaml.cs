@@ -145,6 +145,8 @@ namespace Brivevex.Control
 
 
 
+            // An empty program has no entry to play, so playback stops here.
+            if (this.currentDataVideo >= this.dataVideo.Length) return;
             // A missing entry at position 0 hands control to the main window, at once or once the
             // control is loaded into one. A missing entry at any other position is skipped.
             if (this.dataVideo[this.currentDataVideo] == null)
