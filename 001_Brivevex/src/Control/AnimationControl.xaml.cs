@@ -46,6 +46,12 @@ namespace Brivevex.Control
                 imageURL.EndInit();
                 ImageBehavior.SetAnimatedSource(myImageControl, imageURL);
             }
+            catch (FileNotFoundException e)
+            {
+                // A file already deleted after it failed to decode leaves the image empty.
+                myImageControl.Source = null;
+                e.StackTrace.ToString();
+            }
             catch (NotSupportedException e)
             {
                 GC.Collect();
@@ -112,11 +118,12 @@ namespace Brivevex.Control
         }
 
         /// <summary>
-        /// Clearing the source on unload releases the decoded frames of a large animation.
+        /// Clearing the animated source on unload stops the animation and releases the decoded
+        /// frames of a large animation.
         /// </summary>
         private void UserControl_Unloaded(object sender, RoutedEventArgs e)
         {
-            myImageControl.Source = null;
+            ImageBehavior.SetAnimatedSource(myImageControl, null);
         }
     }
 }

@@ -25,6 +25,7 @@ namespace Brivevex.Control
 
         string filePath = null;
         bool isFileCorrupted = false;
+        bool isUnloaded = false;
         JsonObject mMetadata = null;
         long tsStartShowing = -1;
 
@@ -68,10 +69,11 @@ namespace Brivevex.Control
             storyboard.Children.Add(animation);
             Storyboard.SetTarget(storyboard, myImageControl);
             Storyboard.SetTargetProperty(storyboard, new PropertyPath("Opacity"));
-            // Restarting from Completed makes the blink repeat until the control goes away; each
-            // cycle fades opacity from 1 to 0 over 1 s.
+            // Restarting from Completed makes the blink repeat until the control is unloaded;
+            // each cycle fades opacity from 1 to 0 over 1 s.
             storyboard.Completed += (x, y) =>
             {
+                if (isUnloaded) return;
                 // ... and when that completes, fire off a new fade-out storyboard.
                 myImageControl.Opacity = 1;
                 RunAnimationBlink();
@@ -133,6 +135,12 @@ namespace Brivevex.Control
                 logo.UriSource = new Uri(url, UriKind.Absolute);
                 logo.EndInit();
                 myImageControl.Source = logo;
+            }
+            catch (FileNotFoundException ex)
+            {
+                // A file already deleted after it failed to decode leaves the image empty.
+                myImageControl.Source = null;
+                ex.StackTrace.ToString();
             }
             catch (NotSupportedException ex)
             {
@@ -216,6 +224,10 @@ namespace Brivevex.Control
         private void UserControl_Unloaded(object sender, RoutedEventArgs e)
         {
             myImageControl.Source = null;
+            // The blink stops restarting and the endless rotation is removed, so neither keeps
+            // the control alive.
+            isUnloaded = true;
+            (myImageControl.RenderTransform as RotateTransform)?.BeginAnimation(RotateTransform.AngleProperty, null);
 
             // Save the image ads
             if (BrivevexConfig.isEnableAdsReport == 1 && mMetadata != null && tsStartShowing > -1)

@@ -293,6 +293,13 @@ namespace Brivevex.Control
                 ex.StackTrace.ToString();
                 nextMedia();
             }
+            catch (FileNotFoundException ex)
+            {
+                // A file already deleted after it failed to decode is skipped the same way.
+                myImage.Source = null;
+                ex.StackTrace.ToString();
+                nextMedia();
+            }
         }
 
         // Method play website
@@ -334,6 +341,12 @@ namespace Brivevex.Control
                 {
                     ex1.StackTrace.ToString();
                 }
+                ex.StackTrace.ToString();
+                nextMedia();
+            }
+            catch (UriFormatException ex)
+            {
+                // A source that is not a well-formed absolute URL is skipped.
                 ex.StackTrace.ToString();
                 nextMedia();
             }

@@ -32,7 +32,7 @@ namespace Brivevex.Control.Slideshow
         public SlideshowControl()
         {
             rootControl = new UserControl();
-            rootControl.Unloaded += UserControl_Unloaded;
+            this.Unloaded += UserControl_Unloaded;
             rootControl.ClipToBounds = true;
 
             // The cache map is read once at construction. Images cached later are not found by
@@ -141,6 +141,12 @@ namespace Brivevex.Control.Slideshow
             {
                 myImage.Source = null;
                 filePathWillBeDeleted = filePath;
+                error.StackTrace.ToString();
+            }
+            catch (FileNotFoundException error)
+            {
+                // A file already deleted after it failed to decode leaves the control blank.
+                myImage.Source = null;
                 error.StackTrace.ToString();
             }
         }

@@ -116,13 +116,14 @@ namespace Brivevex.Control.Slideshow
                     // the next swap.
                     SetImageControlAnimation(myImage, nextDataImage);
                     // Puts the transparent layer on top. The next fade-in is then drawn over the
-                    // layer that is currently showing.
-                    if (currentImage == 1)
+                    // layer that is currently showing. myImage is tested, as currentImage has
+                    // already been switched to the other layer below.
+                    if (myImage == myImageControl1)
                     {
                         Panel.SetZIndex(myImageControl1, 1000);
                         Panel.SetZIndex(myImageControl2, 999);
                     }
-                    else if (currentImage == 2)
+                    else if (myImage == myImageControl2)
                     {
                         Panel.SetZIndex(myImageControl2, 1000);
                         Panel.SetZIndex(myImageControl1, 999);
