@@ -162,8 +162,10 @@ namespace Brivevex.Control
 
         private void UserControl_Loaded(object sender, RoutedEventArgs e)
         {
-            // Loaded can fire again after the control is re-parented. The behaviour is added each
-            // time, but the first draw happens only once.
+            // Loaded can fire again after the control is re-parented; the behaviour is added and
+            // the first draw made only on the first.
+            if (this.isViewLoaded)
+                return;
             behavior = Interaction.GetBehaviors(myLabel);
             scaleFontBehavior = new ScaleFontInsideBorderBehavior();
             scaleFontBehavior.MaxFontSize = 320;

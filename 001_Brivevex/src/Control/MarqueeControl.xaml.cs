@@ -74,9 +74,8 @@ namespace Brivevex.Control
                     textMessage = textMessage + "              " + myLabel.Text;
 
                 }
-                // The joined text is URL-decoded a second time, so any percent sequences left in
-                // the message after the first decode are decoded again.
-                myLabel.Text = WebUtility.UrlDecode(textMessage);
+                // The label already holds the decoded text, so the joined text is not decoded again.
+                myLabel.Text = textMessage;
                 SetSpeed(speed);
             }
             else

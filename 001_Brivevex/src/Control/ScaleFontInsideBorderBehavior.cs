@@ -50,7 +50,18 @@ namespace Brivevex.Control
             var textMessageChange = DependencyPropertyDescriptor.FromProperty(TextBlock.TextProperty, typeof(TextBlock));
             if (textMessageChange != null)
             {
-                textMessageChange.AddValueChanged(this.AssociatedObject, (e, s) => CalculateFontSize());
+                TextBlock textBlock = this.AssociatedObject;
+                System.EventHandler textChanged = (e, s) => CalculateFontSize();
+                textMessageChange.AddValueChanged(textBlock, textChanged);
+                // The descriptor holds the block and this behavior until the handler is removed, so
+                // it is removed when the block leaves the tree and added again when it returns.
+                textBlock.Unloaded += (s, e) => textMessageChange.RemoveValueChanged(textBlock, textChanged);
+                textBlock.Loaded += (s, e) =>
+                {
+                    textMessageChange.RemoveValueChanged(textBlock, textChanged);
+                    textMessageChange.AddValueChanged(textBlock, textChanged);
+                    CalculateFontSize();
+                };
             }
 
 

@@ -38,11 +38,13 @@ namespace Brivevex.Control
         }
 
         /// <summary>
-        /// Loaded can fire more than once, for example when the control is reattached. Each time
-        /// adds another fitting behavior.
+        /// Loaded can fire more than once, for example when the control is reattached; only the
+        /// first adds the fitting behavior.
         /// </summary>
         void OnLoad(object sender, RoutedEventArgs e)
         {
+            if (isViewLoaded)
+                return;
             myLabel.Margin = new Thickness(10);
             BehaviorCollection behaviors = System.Windows.Interactivity.Interaction.GetBehaviors(myLabel);
             ScaleFontInsideBorderBehavior scaleFontBehavior = new ScaleFontInsideBorderBehavior();

@@ -72,6 +72,7 @@ namespace Brivevex.Control.MeetingRoom
         int agendaFontSize;
         int subtitleFontSize;
         int roomFontSize;
+        int refreshedMinute;
 
         public MeetingRoomMultipleColumnControl()
         {
@@ -115,23 +116,24 @@ namespace Brivevex.Control.MeetingRoom
 
             // Agendas are filtered before DataContext is set, so the first binding already sees
             // the filtered list; setRooms must have run first or allAgendas is null here.
+            refreshedMinute = DateTime.Now.Minute;
             filterAgendaAndShow();
             DataContext = this;
 
             zeroSecondTimer = new Timer();
             zeroSecondTimer.Elapsed += CheckAndRefreshData;
-            // Ticks every second but refreshes only when the clock reads second zero, which lines
-            // refreshes up with minute boundaries instead of with the load time.
+            // Ticks every second but refreshes only on the first tick of each new minute, which
+            // lines refreshes up with minute boundaries instead of with the load time.
             zeroSecondTimer.Interval = 1000;
             zeroSecondTimer.Enabled = true;
         }
 
         void CheckAndRefreshData(Object source, ElapsedEventArgs e)
         {
-            // A tick landing late can miss second zero, so that minute is skipped until the next
-            // one.
-            if (DateTime.Now.Second == 0)
+            // A tick landing late can miss second zero, so the test is on the minute changing.
+            if (DateTime.Now.Minute != refreshedMinute)
             {
+                refreshedMinute = DateTime.Now.Minute;
                 // System.Timers.Timer fires on a thread-pool thread, so the refresh is marshalled
                 // onto the UI dispatcher before it touches agendas bound to the view.
                 Application.Current.Dispatcher.Invoke(new System.Action(() =>
@@ -261,10 +263,10 @@ namespace Brivevex.Control.MeetingRoom
                 if (showOnlyCurrentDate == 1)
                 {
                     Console.WriteLine("     - Show only current date");
-                    // A meeting counts as today if it starts or ends today; one that spans today
-                    // without starting or ending on it is excluded.
-                    if (currentDate != allAgendas[a].startdate
-                        && currentDate != allAgendas[a].enddate
+                    // A meeting counts as today if it starts, ends or runs through today;
+                    // "yyyy-MM-dd" strings sort in date order.
+                    if (string.CompareOrdinal(currentDate, allAgendas[a].startdate) < 0
+                        || string.CompareOrdinal(currentDate, allAgendas[a].enddate) > 0
                         )
                     {
                         Console.WriteLine("         - It is not today");

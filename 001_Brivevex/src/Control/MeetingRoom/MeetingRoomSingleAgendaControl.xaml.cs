@@ -66,6 +66,7 @@ namespace Brivevex.Control.MeetingRoom
         int agendaFontSize;
         int subtitleFontSize;
         int roomFontSize;
+        int refreshedMinute;
 
         public MeetingRoomSingleAgendaControl()
         {
@@ -108,19 +109,22 @@ namespace Brivevex.Control.MeetingRoom
 
             // The controls are filled directly instead of through binding, so every refresh
             // rewrites text, fonts and colours. setRooms must have run before Loaded.
+            refreshedMinute = DateTime.Now.Minute;
             filterAgendaAndShow();
 
             zeroSecondTimer = new Timer();
             zeroSecondTimer.Elapsed += CheckAndRefreshData;
-            // Polled each second, acting only at second zero so the display updates on the minute.
+            // Polled each second, acting only on the first tick of a new minute so the display
+            // updates on the minute.
             zeroSecondTimer.Interval = 1000;
             zeroSecondTimer.Enabled = true;
         }
 
         void CheckAndRefreshData(Object source, ElapsedEventArgs e)
         {
-            if (DateTime.Now.Second == 0)
+            if (DateTime.Now.Minute != refreshedMinute)
             {
+                refreshedMinute = DateTime.Now.Minute;
                 // Timer callbacks run off the UI thread, so the refresh goes through the
                 // dispatcher before touching the TextBlocks.
                 Application.Current.Dispatcher.Invoke(new System.Action(() =>
@@ -237,10 +241,10 @@ namespace Brivevex.Control.MeetingRoom
                 if (showOnlyCurrentDate == 1)
                 {
                     Console.WriteLine("     - Show only current date");
-                    // Meetings that neither start nor end today are skipped, including ones
-                    // spanning across today.
-                    if (currentDate != allAgendas[a].startdate
-                        && currentDate != allAgendas[a].enddate
+                    // Meetings that neither start, end nor run through today are skipped;
+                    // "yyyy-MM-dd" strings sort in date order.
+                    if (string.CompareOrdinal(currentDate, allAgendas[a].startdate) < 0
+                        || string.CompareOrdinal(currentDate, allAgendas[a].enddate) > 0
                         )
                     {
                         Console.WriteLine("         - It is not today");

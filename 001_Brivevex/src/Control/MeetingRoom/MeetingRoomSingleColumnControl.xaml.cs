@@ -43,6 +43,7 @@ namespace Brivevex.Control.MeetingRoom
         private int agendaFontSize;
         private int subtitleFontSize;
         private int roomFontSize;
+        private int refreshedMinute;
 
 
         public MeetingRoomSingleColumnControl()
@@ -84,6 +85,7 @@ namespace Brivevex.Control.MeetingRoom
 
             // The list is built before DataContext is set, so the first binding already sees the
             // filtered agendas.
+            refreshedMinute = DateTime.Now.Minute;
             filterAgendaAndShow();
             this.DataContext = this;
 
@@ -97,10 +99,11 @@ namespace Brivevex.Control.MeetingRoom
 
         private void CheckAndRefreshData(Object source, ElapsedEventArgs e)
         {
-            // The timer ticks each second but the list is rebuilt only at second 0, giving one
-            // refresh per minute. A tick that lands late and skips second 0 misses that minute.
-            if (DateTime.Now.Second == 0)
+            // The timer ticks each second but the list is rebuilt only on the first tick of each
+            // new minute, giving one refresh per minute even when a tick skips second 0.
+            if (DateTime.Now.Minute != refreshedMinute)
             {
+                refreshedMinute = DateTime.Now.Minute;
                 // Elapsed fires on a thread-pool thread, so the rebuild is marshalled to the UI
                 // dispatcher before the bound list is replaced.
                 Application.Current.Dispatcher.Invoke(new Action(() => {
@@ -221,9 +224,9 @@ namespace Brivevex.Control.MeetingRoom
                 if (this.showOnlyCurrentDate == 1)
                 {
                     Console.WriteLine("     - Show only current date");
-                    // A multi-day agenda is kept if today is its start or end date, but not a day
-                    // in between.
-                    if (todayDate != allAgendas[i].startdate  && todayDate != allAgendas[i].enddate)
+                    // A multi-day agenda is kept on its start date, its end date and any day in
+                    // between; "yyyy-MM-dd" strings sort in date order.
+                    if (string.CompareOrdinal(todayDate, allAgendas[i].startdate) < 0 || string.CompareOrdinal(todayDate, allAgendas[i].enddate) > 0)
                     {
                         Console.WriteLine("         - It is not today");
                         continue;

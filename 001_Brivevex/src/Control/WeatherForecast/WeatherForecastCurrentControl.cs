@@ -53,6 +53,8 @@ namespace Brivevex.Control.WeatherForecast
 
         private void WeatherForecastCurrentControl_Loaded(object sender, RoutedEventArgs e)
         {
+            // Only the first Loaded adds the behaviors and fetches; a later one would stack them.
+            Loaded -= WeatherForecastCurrentControl_Loaded;
             resizeTextSize(txtCityName, 4, (int)(ActualWidth / 10));
             resizeTextSize(txtCurrentTemp, 4, (int)(ActualWidth / 8));
             resizeTextSize(txtCurrentDesc, 4, (int)(ActualWidth / 12));

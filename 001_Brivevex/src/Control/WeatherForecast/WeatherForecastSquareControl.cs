@@ -40,13 +40,14 @@ namespace Brivevex.Control.WeatherForecast
 
             renderCurrentWeatherView();
             renderForecastWeatherView();
-            // Loaded can be raised again each time the control re-enters the visual tree. Every
-            // run of resizeAllText then adds one more behavior to each TextBlock.
+            // Loaded can be raised again each time the control re-enters the visual tree, so the
+            // handler removes itself and resizeAllText adds the behaviors only once.
             Loaded += WeatherForecastSquareControl_Loaded;
         }
 
         private void WeatherForecastSquareControl_Loaded(object sender, RoutedEventArgs e)
         {
+            Loaded -= WeatherForecastSquareControl_Loaded;
             resizeAllText();
         }
 

@@ -53,6 +53,8 @@ namespace Brivevex.Control.WeatherForecast
         }
         private void WeatherForecastTallControl_Loaded(object sender, RoutedEventArgs e)
         {
+            // Only the first Loaded sizes the text and fetches; a later one would stack behaviors.
+            this.Loaded -= WeatherForecastTallControl_Loaded;
             resizeAllText();
         }
 

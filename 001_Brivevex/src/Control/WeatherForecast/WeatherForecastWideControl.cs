@@ -54,8 +54,9 @@ namespace Brivevex.Control.WeatherForecast
 
         private void WeatherForecastWideControl_Loaded(object sender, RoutedEventArgs e)
         {
-            // Loaded can fire again when the control is re-attached to the visual tree, and each
-            // time another set of behaviors is attached to every text block.
+            // Loaded can fire again when the control is re-attached to the visual tree; only the
+            // first attaches the behaviors and fetches the weather.
+            this.Loaded -= WeatherForecastWideControl_Loaded;
             resizeAllText();
         }
 
