@@ -642,9 +642,9 @@ namespace Brivevex
                 myWebClient.DownloadProgressChanged += DownloadFileProgressChanged_Handler;
 
                 downloadTimeoutCheckTimer = new System.Timers.Timer();
-                // Runs on a thread-pool thread every second. It reads byte counts that are written
-                // on the UI thread.
-                ElapsedEventHandler handler = (IChannelSender, AccessKeyEventArgs) =>
+                // Runs on a thread-pool thread every second. The byte counts are written on the UI
+                // thread, so the check runs there too.
+                ElapsedEventHandler handler = (IChannelSender, AccessKeyEventArgs) => this.Dispatcher.Invoke((Action)(() =>
                 {
                     if (previousBytesReceivedProgress == currentBytesReceivedProgress)
                     {
@@ -660,14 +660,11 @@ namespace Brivevex
                     // completion handler then sees Cancelled and retries the file.
                     if (numOfSecondDownloadStuckInSameProgress == 60)
                     {
-                        this.Dispatcher.Invoke((Action)(() =>
-                        {
-                            myWebClient.CancelAsync();
-                        }));
+                        myWebClient.CancelAsync();
                     }
 
                     Console.WriteLine("PREVIOUS PROGRESS: " + previousBytesReceivedProgress + ", CURRENT: " + currentBytesReceivedProgress + ", NUM OF STUCK: " + numOfSecondDownloadStuckInSameProgress);
-                };
+                }));
                 downloadTimeoutCheckTimer.Elapsed += handler;
                 downloadTimeoutCheckTimer.Interval = 1000; // in miliseconds
                 downloadTimeoutCheckTimer.Enabled = true;

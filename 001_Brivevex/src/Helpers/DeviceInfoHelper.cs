@@ -275,9 +275,8 @@ namespace Brivevex.Helpers
                             LocalStorage += "Drive[" + driveName + "]" +
                                 "Size[" + totalSpace + "]" +
                                 "FreeSpace[" + freeSpace + "] ";
-
-                            return LocalStorage;
                         }
+                        return LocalStorage;
                     }
                 }
             }
@@ -328,8 +327,9 @@ namespace Brivevex.Helpers
 
             try
             {
-                ManagementObjectSearcher searcher = new ManagementObjectSearcher("SELECT * FROM Win32_LogicalDisk");
-                foreach (ManagementObject queryObj in searcher.Get())
+                using (ManagementObjectSearcher searcher = new ManagementObjectSearcher("SELECT * FROM Win32_LogicalDisk"))
+                using (ManagementObjectCollection information = searcher.Get())
+                foreach (ManagementObject queryObj in information)
                 {
                     // Drives without media, such as an empty optical drive, report null Size and
                     // FreeSpace. Skipping them keeps long.Parse away from null.
@@ -560,7 +560,12 @@ namespace Brivevex.Helpers
         {
             if (defaultPlaybackDevice == null)
             {
-                defaultPlaybackDevice = new CoreAudioController().DefaultPlaybackDevice;
+                CoreAudioController controller = new CoreAudioController();
+                defaultPlaybackDevice = controller.DefaultPlaybackDevice;
+                if (defaultPlaybackDevice == null)
+                {
+                    controller.Dispose();
+                }
             }
 
             if (defaultPlaybackDevice == null)
@@ -579,7 +584,17 @@ namespace Brivevex.Helpers
         {
             if (defaultPlaybackDevice == null)
             {
-                defaultPlaybackDevice = new CoreAudioController().DefaultPlaybackDevice;
+                CoreAudioController controller = new CoreAudioController();
+                defaultPlaybackDevice = controller.DefaultPlaybackDevice;
+                if (defaultPlaybackDevice == null)
+                {
+                    controller.Dispose();
+                }
+            }
+
+            if (defaultPlaybackDevice == null)
+            {
+                return;
             }
 
             defaultPlaybackDevice.Volume = int.Parse(volume);
@@ -662,6 +677,9 @@ namespace Brivevex.Helpers
             return JsonConvert.SerializeObject(deviceInfo);
         }
 
+        [System.Runtime.InteropServices.DllImport("gdi32.dll")]
+        private static extern bool DeleteObject(IntPtr hObject);
+
         /// <summary>
         /// Saves a JPEG of the screen area starting at the top-left, sized by the player's
         /// configured screen size, and returns the file path.
@@ -681,7 +699,9 @@ namespace Brivevex.Helpers
                     graphics.CopyFromScreen(new System.Drawing.Point(0, 0),
                                         System.Drawing.Point.Empty, bitmap.Size);
 
-                    source = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(bitmap.GetHbitmap(), IntPtr.Zero, System.Windows.Int32Rect.Empty, System.Windows.Media.Imaging.BitmapSizeOptions.FromEmptyOptions());
+                    IntPtr hBitmap = bitmap.GetHbitmap();
+                    source = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(hBitmap, IntPtr.Zero, System.Windows.Int32Rect.Empty, System.Windows.Media.Imaging.BitmapSizeOptions.FromEmptyOptions());
+                    DeleteObject(hBitmap);
 
                 }
             }
@@ -693,7 +713,7 @@ namespace Brivevex.Helpers
             var encoder = new System.Windows.Media.Imaging.JpegBitmapEncoder();
             encoder.Frames.Add(System.Windows.Media.Imaging.BitmapFrame.Create(source));
             encoder.QualityLevel = 100;
-            using (var stream = System.IO.File.OpenWrite(jpgPath))
+            using (var stream = System.IO.File.Create(jpgPath))
             {
                 encoder.Save(stream);
             }

@@ -36,7 +36,7 @@ namespace Brivevex.Helpers
             double dblSByte = bytes;
             // Example: 1536 bytes gives 1.5 and then integer 1, so the result is "1.5 KB".
             // Negative input skips the loop and prints in B.
-            for (i = 0; i < Suffix.Length && bytes >= 1024; i++, bytes /= 1024)
+            for (i = 0; i < Suffix.Length - 1 && bytes >= 1024; i++, bytes /= 1024)
             {
                 dblSByte = bytes / 1024.0;
             }
