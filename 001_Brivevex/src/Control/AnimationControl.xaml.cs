@@ -46,13 +46,7 @@ namespace Brivevex.Control
                 imageURL.EndInit();
                 ImageBehavior.SetAnimatedSource(myImageControl, imageURL);
             }
-            catch (FileNotFoundException e)
-            {
-                // A file already deleted after it failed to decode leaves the image empty.
-                myImageControl.Source = null;
-                e.StackTrace.ToString();
-            }
-            catch (NotSupportedException e)
+            catch (Exception e) when (e is NotSupportedException || e is FileNotFoundException)
             {
                 GC.Collect();
                 GC.WaitForPendingFinalizers();

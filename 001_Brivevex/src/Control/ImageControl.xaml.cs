@@ -136,13 +136,7 @@ namespace Brivevex.Control
                 logo.EndInit();
                 myImageControl.Source = logo;
             }
-            catch (FileNotFoundException ex)
-            {
-                // A file already deleted after it failed to decode leaves the image empty.
-                myImageControl.Source = null;
-                ex.StackTrace.ToString();
-            }
-            catch (NotSupportedException ex)
+            catch (Exception ex) when (ex is NotSupportedException || ex is FileNotFoundException)
             {
                 GC.Collect();
                 GC.WaitForPendingFinalizers();

@@ -274,14 +274,14 @@ namespace Brivevex.Control
                 System.Console.WriteLine(" - REACH HERE");
 
             }
-            catch (NotSupportedException ex)
+            catch (Exception ex) when (ex is NotSupportedException || ex is FileNotFoundException)
             {
                 // Dispose image and memory prevent access by other processes
                 GC.Collect();
                 GC.WaitForPendingFinalizers();
                 myImage.Source = null;
                 // An image that cannot be decoded marks its cached file for deletion and skips to
-                // the next item.
+                // the next item; one whose file is already gone is skipped the same way.
                 try
                 {
                     this.fileWillBeDeleted = mixedMediaItem.localSource;
@@ -290,13 +290,6 @@ namespace Brivevex.Control
                 {
                     ex1.StackTrace.ToString();
                 }
-                ex.StackTrace.ToString();
-                nextMedia();
-            }
-            catch (FileNotFoundException ex)
-            {
-                // A file already deleted after it failed to decode is skipped the same way.
-                myImage.Source = null;
                 ex.StackTrace.ToString();
                 nextMedia();
             }
@@ -327,7 +320,7 @@ namespace Brivevex.Control
                 myVideo.Source = null;
                 System.Console.WriteLine(" - REACH HERE");
             }
-            catch (NotSupportedException ex)
+            catch (Exception ex) when (ex is NotSupportedException || ex is UriFormatException)
             {
                 // Dispose image and memory prevent access by other processes
                 GC.Collect();
@@ -341,12 +334,6 @@ namespace Brivevex.Control
                 {
                     ex1.StackTrace.ToString();
                 }
-                ex.StackTrace.ToString();
-                nextMedia();
-            }
-            catch (UriFormatException ex)
-            {
-                // A source that is not a well-formed absolute URL is skipped.
                 ex.StackTrace.ToString();
                 nextMedia();
             }

@@ -137,16 +137,10 @@ namespace Brivevex.Control.Slideshow
                 bi3.EndInit();
                 myImage.Source = bi3;
             }
-            catch (NotSupportedException error)
+            catch (Exception error) when (error is NotSupportedException || error is FileNotFoundException)
             {
                 myImage.Source = null;
                 filePathWillBeDeleted = filePath;
-                error.StackTrace.ToString();
-            }
-            catch (FileNotFoundException error)
-            {
-                // A file already deleted after it failed to decode leaves the control blank.
-                myImage.Source = null;
                 error.StackTrace.ToString();
             }
         }
