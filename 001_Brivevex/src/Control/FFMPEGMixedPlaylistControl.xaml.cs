@@ -321,6 +321,16 @@ namespace Brivevex.Control
 
                 ex.StackTrace.ToString();
 
+                // A file already gone holds its slot for its time instead of skipping at once, which
+                // would recurse without end when no item can play.
+                if (ex is FileNotFoundException)
+                {
+                    imageSlideshowTimer = new System.Timers.Timer(mediaItem.image_slide_time * 1000);
+                    imageSlideshowTimer.Elapsed += new System.Timers.ElapsedEventHandler(OnSlideshowEnd);
+                    imageSlideshowTimer.AutoReset = false;
+                    imageSlideshowTimer.Enabled = true;
+                    return;
+                }
                 nextMedia();
             }
         }
@@ -368,6 +378,16 @@ namespace Brivevex.Control
 
                 ex.StackTrace.ToString();
 
+                // A malformed URL holds its slot for its time instead of skipping at once, which
+                // would recurse without end when no item can play.
+                if (ex is UriFormatException)
+                {
+                    websiteTimer = new System.Timers.Timer(mediaItem.website_time * 1000);
+                    websiteTimer.Elapsed += new System.Timers.ElapsedEventHandler(OnWebsiteEnd);
+                    websiteTimer.AutoReset = false;
+                    websiteTimer.Enabled = true;
+                    return;
+                }
                 nextMedia();
             }
         }

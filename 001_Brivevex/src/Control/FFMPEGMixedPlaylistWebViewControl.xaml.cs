@@ -361,6 +361,16 @@ namespace Brivevex.Control
                     ioException.StackTrace.ToString();
                 }
                 exception.StackTrace.ToString();
+                // A file already gone holds its slot for its time instead of skipping at once, which
+                // would recurse without end when no item can play.
+                if (exception is FileNotFoundException)
+                {
+                    imageSlideshowTimer = new System.Timers.Timer(mixedMediaItem.image_slide_time * 1000);
+                    imageSlideshowTimer.Elapsed += new System.Timers.ElapsedEventHandler(OnSlideshowEnd);
+                    imageSlideshowTimer.AutoReset = false;
+                    imageSlideshowTimer.Enabled = true;
+                    return;
+                }
                 nextMedia();
             }
 
@@ -418,6 +428,16 @@ namespace Brivevex.Control
                     ioException.StackTrace.ToString();
                 }
                 exception.StackTrace.ToString();
+                // A malformed URL holds its slot for its time instead of skipping at once, which
+                // would recurse without end when no item can play.
+                if (exception is UriFormatException)
+                {
+                    websiteTimer = new System.Timers.Timer(mixedMediaItem.website_time * 1000);
+                    websiteTimer.Elapsed += new System.Timers.ElapsedEventHandler(OnWebsiteEnd);
+                    websiteTimer.AutoReset = false;
+                    websiteTimer.Enabled = true;
+                    return;
+                }
                 nextMedia();
             }
 

@@ -281,7 +281,7 @@ namespace Brivevex.Control
                 GC.WaitForPendingFinalizers();
                 myImage.Source = null;
                 // An image that cannot be decoded marks its cached file for deletion and skips to
-                // the next item; one whose file is already gone is skipped the same way.
+                // the next item.
                 try
                 {
                     this.fileWillBeDeleted = mixedMediaItem.localSource;
@@ -291,6 +291,16 @@ namespace Brivevex.Control
                     ex1.StackTrace.ToString();
                 }
                 ex.StackTrace.ToString();
+                // A file already gone holds its slot for its time instead of skipping at once, which
+                // would recurse without end when no item can play.
+                if (ex is FileNotFoundException)
+                {
+                    imageSlideshowTimer = new System.Timers.Timer(mixedMediaItem.image_slide_time * 1000);
+                    imageSlideshowTimer.Elapsed += new ElapsedEventHandler(OnSlideshowEnd);
+                    imageSlideshowTimer.AutoReset = false;
+                    imageSlideshowTimer.Enabled = true;
+                    return;
+                }
                 nextMedia();
             }
         }
@@ -335,6 +345,16 @@ namespace Brivevex.Control
                     ex1.StackTrace.ToString();
                 }
                 ex.StackTrace.ToString();
+                // A malformed URL holds its slot for its time instead of skipping at once, which
+                // would recurse without end when no item can play.
+                if (ex is UriFormatException)
+                {
+                    websiteTimer = new System.Timers.Timer(mixedMediaItem.website_time * 1000);
+                    websiteTimer.Elapsed += new ElapsedEventHandler(OnWebsiteEnd);
+                    websiteTimer.AutoReset = false;
+                    websiteTimer.Enabled = true;
+                    return;
+                }
                 nextMedia();
             }
         }
