@@ -291,10 +291,12 @@ namespace Brivevex.Control
                     ex1.StackTrace.ToString();
                 }
                 ex.StackTrace.ToString();
-                // A file already gone holds its slot for its time instead of skipping at once, which
-                // would recurse without end when no item can play.
+                // A file already gone holds its slot blank and unreported for its time instead of
+                // skipping at once, which would recurse without end when no item can play.
                 if (ex is FileNotFoundException)
                 {
+                    tsStartShowing = -1;
+                    myVideo.Visibility = Visibility.Hidden;
                     imageSlideshowTimer = new System.Timers.Timer(mixedMediaItem.image_slide_time * 1000);
                     imageSlideshowTimer.Elapsed += new ElapsedEventHandler(OnSlideshowEnd);
                     imageSlideshowTimer.AutoReset = false;
@@ -345,10 +347,12 @@ namespace Brivevex.Control
                     ex1.StackTrace.ToString();
                 }
                 ex.StackTrace.ToString();
-                // A malformed URL holds its slot for its time instead of skipping at once, which
-                // would recurse without end when no item can play.
+                // A malformed URL holds its slot blank and unreported for its time instead of skipping
+                // at once, which would recurse without end when no item can play.
                 if (ex is UriFormatException)
                 {
+                    tsStartShowing = -1;
+                    myVideo.Visibility = Visibility.Hidden;
                     websiteTimer = new System.Timers.Timer(mixedMediaItem.website_time * 1000);
                     websiteTimer.Elapsed += new ElapsedEventHandler(OnWebsiteEnd);
                     websiteTimer.AutoReset = false;
