@@ -91,10 +91,11 @@ namespace Brivevex.Control.MeetingRoom
         {
             // fontSize 14 at ActualWidth 800 gives a base of 16, subtitle 15, date 13 and room 11.
             // Like the list control, this depends on ActualWidth after layout and on setFontSize
-            // having been called before Loaded.
-            baseFontSize = (int)((fontSize / 7.0) * (ActualWidth / 100.0));
-            subtitleFontSize = baseFontSize - 1;
-            agendaFontSize = baseFontSize - 3;
+            // having been called before Loaded. No size goes below 1, as a FontSize of 0 or less
+            // throws when it is set.
+            baseFontSize = Math.Max(1, (int)((fontSize / 7.0) * (ActualWidth / 100.0)));
+            subtitleFontSize = Math.Max(1, baseFontSize - 1);
+            agendaFontSize = Math.Max(1, baseFontSize - 3);
 
             // A base size under 11 fixes the room label at 6; otherwise the label is
             // five points below the base size.
