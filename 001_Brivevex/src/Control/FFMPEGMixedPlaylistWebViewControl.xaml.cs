@@ -361,16 +361,9 @@ namespace Brivevex.Control
                     ioException.StackTrace.ToString();
                 }
                 exception.StackTrace.ToString();
-                // A file already gone holds its slot blank and unreported for its time instead of
-                // skipping at once, which would recurse without end when no item can play.
                 if (exception is FileNotFoundException)
                 {
-                    tsStartShowing = -1;
-                    myVideo.Visibility = Visibility.Hidden;
-                    imageSlideshowTimer = new System.Timers.Timer(mixedMediaItem.image_slide_time * 1000);
-                    imageSlideshowTimer.Elapsed += new System.Timers.ElapsedEventHandler(OnSlideshowEnd);
-                    imageSlideshowTimer.AutoReset = false;
-                    imageSlideshowTimer.Enabled = true;
+                    holdSlot(mixedMediaItem.image_slide_time);
                     return;
                 }
                 nextMedia();
@@ -430,22 +423,28 @@ namespace Brivevex.Control
                     ioException.StackTrace.ToString();
                 }
                 exception.StackTrace.ToString();
-                // A malformed URL holds its slot blank and unreported for its time instead of skipping
-                // at once, which would recurse without end when no item can play.
                 if (exception is UriFormatException)
                 {
-                    tsStartShowing = -1;
-                    myVideo.Visibility = Visibility.Hidden;
-                    websiteTimer = new System.Timers.Timer(mixedMediaItem.website_time * 1000);
-                    websiteTimer.Elapsed += new System.Timers.ElapsedEventHandler(OnWebsiteEnd);
-                    websiteTimer.AutoReset = false;
-                    websiteTimer.Enabled = true;
+                    holdSlot(mixedMediaItem.website_time);
                     return;
                 }
                 nextMedia();
             }
 
 
+        }
+
+        // A slot that cannot be shown, its file already gone or its URL malformed, stays blank and
+        // unreported for its time instead of skipping at once, which would recurse without end
+        // when no item can play.
+        private void holdSlot(int seconds)
+        {
+            tsStartShowing = -1;
+            myVideo.Visibility = Visibility.Hidden;
+            imageSlideshowTimer = new System.Timers.Timer(seconds * 1000);
+            imageSlideshowTimer.Elapsed += new System.Timers.ElapsedEventHandler(OnSlideshowEnd);
+            imageSlideshowTimer.AutoReset = false;
+            imageSlideshowTimer.Enabled = true;
         }
 
         public void SetIsMuted(bool isMuted)

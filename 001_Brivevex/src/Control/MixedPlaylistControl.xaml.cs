@@ -291,16 +291,9 @@ namespace Brivevex.Control
                     ex1.StackTrace.ToString();
                 }
                 ex.StackTrace.ToString();
-                // A file already gone holds its slot blank and unreported for its time instead of
-                // skipping at once, which would recurse without end when no item can play.
                 if (ex is FileNotFoundException)
                 {
-                    tsStartShowing = -1;
-                    myVideo.Visibility = Visibility.Hidden;
-                    imageSlideshowTimer = new System.Timers.Timer(mixedMediaItem.image_slide_time * 1000);
-                    imageSlideshowTimer.Elapsed += new ElapsedEventHandler(OnSlideshowEnd);
-                    imageSlideshowTimer.AutoReset = false;
-                    imageSlideshowTimer.Enabled = true;
+                    holdSlot(mixedMediaItem.image_slide_time);
                     return;
                 }
                 nextMedia();
@@ -347,16 +340,9 @@ namespace Brivevex.Control
                     ex1.StackTrace.ToString();
                 }
                 ex.StackTrace.ToString();
-                // A malformed URL holds its slot blank and unreported for its time instead of skipping
-                // at once, which would recurse without end when no item can play.
                 if (ex is UriFormatException)
                 {
-                    tsStartShowing = -1;
-                    myVideo.Visibility = Visibility.Hidden;
-                    websiteTimer = new System.Timers.Timer(mixedMediaItem.website_time * 1000);
-                    websiteTimer.Elapsed += new ElapsedEventHandler(OnWebsiteEnd);
-                    websiteTimer.AutoReset = false;
-                    websiteTimer.Enabled = true;
+                    holdSlot(mixedMediaItem.website_time);
                     return;
                 }
                 nextMedia();
@@ -364,6 +350,19 @@ namespace Brivevex.Control
         }
 
         // Method set voice
+        // A slot that cannot be shown, its file already gone or its URL malformed, stays blank and
+        // unreported for its time instead of skipping at once, which would recurse without end
+        // when no item can play.
+        private void holdSlot(int seconds)
+        {
+            tsStartShowing = -1;
+            myVideo.Visibility = Visibility.Hidden;
+            imageSlideshowTimer = new System.Timers.Timer(seconds * 1000);
+            imageSlideshowTimer.Elapsed += new ElapsedEventHandler(OnSlideshowEnd);
+            imageSlideshowTimer.AutoReset = false;
+            imageSlideshowTimer.Enabled = true;
+        }
+
         public void SetIsMuted(bool isMuted)
         {
             myVideo.IsMuted = isMuted;
