@@ -28,9 +28,7 @@ namespace SimpleRSS
             // of throwing.
             try
             {
-                XDocument _xdoc = new XDocument();
-                var url = _RssFeedUrl;
-                _xdoc = XDocument.Load(url);
+                XDocument _xdoc = XDocument.Load(_RssFeedUrl);
                 // Descendants finds item elements at any depth, not only under channel.
                 var _feeds = from x in _xdoc.Descendants("item")
                              select new
@@ -75,7 +73,7 @@ namespace SimpleRSS
                 // list in order and each later one is spread through it.
                 foreach (var url in _RssFeedUrls)
                 {
-                    XDocument _xdoc = new XDocument();
+                    XDocument _xdoc;
                     try
                     {
                         _xdoc = XDocument.Load(url);
@@ -94,11 +92,7 @@ namespace SimpleRSS
                                  };
                     if (_feeds != null)
                     {
-                        int _otherweight;
-                        if (_weight == 1)
-                            _otherweight = 1;
-                        else
-                            _otherweight = _weight;
+                        int _otherweight = _weight;
 
                         foreach (var _feed in _feeds)
                         {
