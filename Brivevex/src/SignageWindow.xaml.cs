@@ -796,7 +796,7 @@ namespace Brivevex
         private void checkLayoutTimeline()
         {
             var currentLayoutKey = "layout-id-" + layoutIndex;
-            var cumulativeLayout = (int)(this.dictCumulativeLayout[currentLayoutKey]);
+            var cumulativeLayout = this.dictCumulativeLayout[currentLayoutKey];
             if (this.cumulativeSecond < cumulativeLayout)
             {
                 return;
@@ -878,8 +878,8 @@ namespace Brivevex
 
                         myBlockDetail.Top = (double)this.currentCampaign["layouts"][this.layoutIndex]["blocks"][blockIndex]["top"];
                         myBlockDetail.Left = (double)this.currentCampaign["layouts"][this.layoutIndex]["blocks"][blockIndex]["left"];
-                        myBlockDetail.Width = ((double)this.screenRatioWidth * (double)this.currentCampaign["layouts"][this.layoutIndex]["blocks"][blockIndex]["width"]) / 100;
-                        myBlockDetail.Height = ((double)this.screenRatioHeight * (double)this.currentCampaign["layouts"][this.layoutIndex]["blocks"][blockIndex]["height"]) / 100;
+                        myBlockDetail.Width = (this.screenRatioWidth * (double)this.currentCampaign["layouts"][this.layoutIndex]["blocks"][blockIndex]["width"]) / 100;
+                        myBlockDetail.Height = (this.screenRatioHeight * (double)this.currentCampaign["layouts"][this.layoutIndex]["blocks"][blockIndex]["height"]) / 100;
 
                         this.dictCurrentTimelineOfBlock[myBlockDetail.ID] = 0;
                         this.dictCurrentCumulativeOfBlock[myBlockDetail.ID] = 0;
@@ -1136,7 +1136,7 @@ namespace Brivevex
                         {
                             timelineIndex++;
                             this.dictCurrentTimelineOfBlock[blockKey] = timelineIndex;
-                            var boundaryTimelineOfRound = (int)this.currentCampaign["layouts"][this.layoutIndex]["blocks"][blockIndex]["timelines"].Count;
+                            var boundaryTimelineOfRound = this.currentCampaign["layouts"][this.layoutIndex]["blocks"][blockIndex]["timelines"].Count;
 
                             if (!(timelineIndex < boundaryTimelineOfRound))
                             {
