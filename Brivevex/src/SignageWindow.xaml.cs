@@ -293,8 +293,8 @@ namespace Brivevex
 
         private void checkUninteractiveFromAnotherSoftwareIdleTime(object source, ElapsedEventArgs e, int idleCompare)
         {
-            IdleTimeInfo idleTFinoInfo = IdleTimeDetector.GetIdleTimeInfo();
-            double idleInteractiveSeconds = idleTFinoInfo.IdleTime.TotalSeconds;
+            IdleTimeInfo idleTimeInfo = IdleTimeDetector.GetIdleTimeInfo();
+            double idleInteractiveSeconds = idleTimeInfo.IdleTime.TotalSeconds;
 
             Console.WriteLine("IDLE TIME: " + idleInteractiveSeconds.ToString() + ", COMPARE TO: " + idleCompare.ToString());
 
@@ -361,8 +361,8 @@ namespace Brivevex
 
             if (currentIdleInteractiveDuration > 0)
             {
-                IdleTimeInfo idleTFinoInfo = IdleTimeDetector.GetIdleTimeInfo();
-                double idleInteractiveSeconds = idleTFinoInfo.IdleTime.TotalSeconds;
+                IdleTimeInfo idleTimeInfo = IdleTimeDetector.GetIdleTimeInfo();
+                double idleInteractiveSeconds = idleTimeInfo.IdleTime.TotalSeconds;
 
                 Console.WriteLine("IDLE TIME: " + idleInteractiveSeconds.ToString() + ", COMPARE TO: " + currentIdleInteractiveDuration.ToString());
 
@@ -1127,12 +1127,12 @@ namespace Brivevex
                         string blockKey = $"{this.currentCampaign["layouts"][this.layoutIndex]["blocks"][blockIndex]["id"]}" + "-" + this.layoutIndex + "-" + blockIndex;
 
                         var timelineIndex = this.dictCurrentTimelineOfBlock[blockKey];
-                        var ccuOfBlock = this.dictCurrentCumulativeOfBlock[blockKey];
+                        var currentCumulativeOfBlock = this.dictCurrentCumulativeOfBlock[blockKey];
 
                         var keyOfTimeline = "timeline-id-" + blockKey + "-" + timelineIndex;
-                        var cUOfTimeline = this.dictCumulativeTimeline[keyOfTimeline];
+                        var cumulativeOfTimeline = this.dictCumulativeTimeline[keyOfTimeline];
 
-                        if (ccuOfBlock >= cUOfTimeline)
+                        if (currentCumulativeOfBlock >= cumulativeOfTimeline)
                         {
                             timelineIndex++;
                             this.dictCurrentTimelineOfBlock[blockKey] = timelineIndex;
@@ -1142,8 +1142,8 @@ namespace Brivevex
                             {
                                 timelineIndex = 0;
                                 this.dictCurrentTimelineOfBlock[blockKey] = timelineIndex;
-                                ccuOfBlock = 0;
-                                this.dictCurrentCumulativeOfBlock[blockKey] = ccuOfBlock;
+                                currentCumulativeOfBlock = 0;
+                                this.dictCurrentCumulativeOfBlock[blockKey] = currentCumulativeOfBlock;
                             }
 
 
@@ -1196,8 +1196,8 @@ namespace Brivevex
                             }
                         }
 
-                        ccuOfBlock++;
-                        this.dictCurrentCumulativeOfBlock[blockKey] = ccuOfBlock;
+                        currentCumulativeOfBlock++;
+                        this.dictCurrentCumulativeOfBlock[blockKey] = currentCumulativeOfBlock;
                     }
                 }));
             }
