@@ -1331,7 +1331,7 @@ namespace Brivevex
             }
             else if (feature == "analog_clock")
             {
-                UserControl myAnalogClockElement = this.crateAnalogClockElement(myBlockDetail, myJsonObject, link_campaign, link_inside_layout_direction, idle_interactive_duration, idle_interactive_action, software_path);
+                UserControl myAnalogClockElement = this.createAnalogClockElement(myBlockDetail, myJsonObject, link_campaign, link_inside_layout_direction, idle_interactive_duration, idle_interactive_action, software_path);
                 Panel.SetZIndex(myAnalogClockElement, myBlockDetail.Ordering);
                 this.myGrid.Children.Add(myAnalogClockElement);
             }
@@ -1881,7 +1881,7 @@ namespace Brivevex
             myBuildingDirectoryControl.SetBackgroundColor((string)myData["bgcolor"], (string)myData["transparent"]);
 
             string titleColor = "000000";
-            string subTileColor = "000000";
+            string subTitleColor = "000000";
             string floorColor = "000000";
             string dividerColor = "333333";
 
@@ -1892,7 +1892,7 @@ namespace Brivevex
 
             if (myData.ContainsKey("subtitle_color"))
             {
-                subTileColor = (string)myData["subtitle_color"];
+                subTitleColor = (string)myData["subtitle_color"];
             }
 
             if (myData.ContainsKey("floor_color"))
@@ -1907,7 +1907,7 @@ namespace Brivevex
 
             myBuildingDirectoryControl.setFontSize((int)myData["fontsize"]);
 
-            myBuildingDirectoryControl.SetColor(titleColor, subTileColor, floorColor, dividerColor);
+            myBuildingDirectoryControl.SetColor(titleColor, subTitleColor, floorColor, dividerColor);
 
             if (myData.ContainsKey("fontObject"))
             {
@@ -2120,7 +2120,7 @@ namespace Brivevex
             return myNotFoundControl;
         }
 
-        private UserControl crateAnalogClockElement(BlockDetail myBlockDetail, JsonObject myData, string link_campaign, string link_inside_layout_direction, int idle_interactive_duration, string idle_interactive_action, string software_path)
+        private UserControl createAnalogClockElement(BlockDetail myBlockDetail, JsonObject myData, string link_campaign, string link_inside_layout_direction, int idle_interactive_duration, string idle_interactive_action, string software_path)
         {
             AnalogClockControl myAnalogClockControl = new AnalogClockControl();
 
@@ -2884,7 +2884,7 @@ namespace Brivevex
 
         private UserControl createWebURLElement(BlockDetail myBlockDetail, JsonObject myData, string link_campaign, string link_inside_layout_direction, int idle_interactive_duration, string idle_interactive_action, string software_path)
         {
-            WebURLControl myWebBrowserControl = new WebURLControl();
+            WebURLControl myWebURLControl = new WebURLControl();
 
             string url = (string)myData["url"];
 
@@ -2899,7 +2899,7 @@ namespace Brivevex
                     url = url + "?device_id=" + BrivevexConfig.player.device_id;
                 }
             }
-            myWebBrowserControl.SetWebURL(url);
+            myWebURLControl.SetWebURL(url);
             myBlockDetail.IdleInteractiveDuration = idle_interactive_duration;
             myBlockDetail.IdleInteractiveAction = idle_interactive_action;
             if (link_campaign != "" && link_campaign != null)
@@ -2914,13 +2914,13 @@ namespace Brivevex
             {
                 myBlockDetail.SoftwarePath = software_path;
             }
-            myWebBrowserControl.SetValue(TagProperty, myBlockDetail);
-            myWebBrowserControl.HorizontalAlignment = HorizontalAlignment.Left;
-            myWebBrowserControl.VerticalAlignment = VerticalAlignment.Top;
-            myWebBrowserControl.Margin = new Thickness(this.GetWidth_PixelFromRatio(myBlockDetail.Left), this.GetHeight_PixelFromRatio(myBlockDetail.Top), 0, 0);
-            myWebBrowserControl.Width = this.GetWidth_PixelFromRatio(myBlockDetail.Width);
-            myWebBrowserControl.Height = this.GetHeight_PixelFromRatio(myBlockDetail.Height);
-            return myWebBrowserControl;
+            myWebURLControl.SetValue(TagProperty, myBlockDetail);
+            myWebURLControl.HorizontalAlignment = HorizontalAlignment.Left;
+            myWebURLControl.VerticalAlignment = VerticalAlignment.Top;
+            myWebURLControl.Margin = new Thickness(this.GetWidth_PixelFromRatio(myBlockDetail.Left), this.GetHeight_PixelFromRatio(myBlockDetail.Top), 0, 0);
+            myWebURLControl.Width = this.GetWidth_PixelFromRatio(myBlockDetail.Width);
+            myWebURLControl.Height = this.GetHeight_PixelFromRatio(myBlockDetail.Height);
+            return myWebURLControl;
         }
 
         private UserControl createPDFElement(BlockDetail myBlockDetail, JsonObject myData, string link_campaign, string link_inside_layout_direction, int idle_interactive_duration, string idle_interactive_action, string software_path)
