@@ -34,13 +34,11 @@ namespace Brivevex
                 try
                 {
                     Console.WriteLine("PLAYER CONFIG STR: " + configStr);
-                    JsonValue tmpPlayerConfigObject = (JsonValue)JsonValue.Parse(configStr);
-                    playerConfigObject = tmpPlayerConfigObject as JsonObject;
+                    playerConfigObject = JsonValue.Parse(configStr) as JsonObject;
                     Console.WriteLine("PLAYER CONFIG FOUND");
                 }
                 catch (Exception exc)
                 {
-                    string strExecMsg = exc.Message.ToString();
                     //Campaign JSON String is NULL
                     Console.WriteLine("PLAYER CONFIG NOT FOUND");
                 }
