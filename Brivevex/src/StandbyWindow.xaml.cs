@@ -85,10 +85,10 @@ namespace Brivevex
                 return;
             }
 
-            string day_file = null; //all, mon, tue, wed, thu, fri, sat, sun
+            string day_key = null; //all, mon, tue, wed, thu, fri, sat, sun
             if ((string)playerConfigObject["standby_policy"] == "all")
             {
-                day_file = "all";
+                day_key = "all";
             }
             else if ((string)playerConfigObject["standby_policy"] == "specific")
             {
@@ -98,41 +98,41 @@ namespace Brivevex
 
                 if(day_of_week == 0)
                 {
-                    day_file = "sun";
+                    day_key = "sun";
                 }
                 else if (day_of_week == 1)
                 {
-                    day_file = "mon";
+                    day_key = "mon";
                 }
                 else if (day_of_week == 2)
                 {
-                    day_file = "tue";
+                    day_key = "tue";
                 }
                 else if (day_of_week == 3)
                 {
-                    day_file = "wed";
+                    day_key = "wed";
                 }
                 else if (day_of_week == 4)
                 {
-                    day_file = "thu";
+                    day_key = "thu";
                 }
                 else if (day_of_week == 5)
                 {
-                    day_file = "fri";
+                    day_key = "fri";
                 }
                 else if (day_of_week == 6)
                 {
-                    day_file = "sat";
+                    day_key = "sat";
                 }
 
             }
 
-            if (day_file == null || playerConfigObject["standby_duration"][day_file] == null)
+            if (day_key == null || playerConfigObject["standby_duration"][day_key] == null)
             {
                 return;
             }
 
-            JsonObject standby_object = (JsonObject)playerConfigObject["standby_duration"][day_file];
+            JsonObject standby_object = (JsonObject)playerConfigObject["standby_duration"][day_key];
 
             if (standby_object["start"] == null || standby_object["end"] == null)
             {
