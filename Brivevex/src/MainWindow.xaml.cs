@@ -423,8 +423,7 @@ namespace Brivevex
             // with a permanent campaign that has already started.
             checkAdvancedPermanentCampaign();
 
-            JsonValue myJsonValue = JsonValue.Parse(BrivevexConfig.CURRENT_CAMPAIGN_DATA);
-            JsonObject campaignDataJsonObject = myJsonValue as JsonObject;
+            JsonObject campaignDataJsonObject = JsonValue.Parse(BrivevexConfig.CURRENT_CAMPAIGN_DATA) as JsonObject;
             if (!campaignDataJsonObject["data"].ContainsKey("campaign"))
             {
                 System.Windows.MessageBox.Show("It seems you don't yet assign any default campaign for this player! Please go back to the back office and assign it", "Warning", MessageBoxButton.OK, MessageBoxImage.Exclamation);
@@ -561,8 +560,7 @@ namespace Brivevex
             // Reset before each run so that downloadNextFile begins at index 0.
             currentPositionFileDownloading = -1;
             lblDownload.Content = "Notifying server to start download";
-            var restTask = Player.notifyStartDownloadCampaign(dictCampaignFiles);
-            var error = await restTask;
+            var error = await Player.notifyStartDownloadCampaign(dictCampaignFiles);
             if (error != null)
             {
                 lblDownload.Content = "Failed to connect server, retrying";
@@ -603,8 +601,7 @@ namespace Brivevex
             currentPositionFileDownloading++;
 
             lblDownload.Content = "Notifying server to downloading next file";
-            var restTask = Player.notifyDownloadingFileInCampaign(dictCampaignFiles);
-            var error = await restTask;
+            var error = await Player.notifyDownloadingFileInCampaign(dictCampaignFiles);
             if (error != null)
             {
                 // Error code "0001" abandons the remaining downloads and opens the signage with
@@ -745,8 +742,7 @@ namespace Brivevex
         {
             lblDownload.Content = "Notifying server to finishing download task";
 
-            var restTask = Player.notifyFinishDownloadCampaign(dictCampaignFiles);
-            var error = await restTask;
+            var error = await Player.notifyFinishDownloadCampaign(dictCampaignFiles);
             if (error != null)
             {
                 lblDownload.Content = "Failed to connect server, retrying";
@@ -872,8 +868,7 @@ namespace Brivevex
             JsonObject mainCampaign = null;
             JsonObject permanentCampaign = null;
 
-            JsonValue myJsonValue = JsonValue.Parse(BrivevexConfig.CURRENT_CAMPAIGN_DATA);
-            JsonObject campaignDataJsonObject = myJsonValue as JsonObject;
+            JsonObject campaignDataJsonObject = JsonValue.Parse(BrivevexConfig.CURRENT_CAMPAIGN_DATA) as JsonObject;
 
             int totalScheduleCampaign = campaignDataJsonObject["data"]["advance_and_schedule_campaigns"].Count;
 
@@ -990,8 +985,7 @@ namespace Brivevex
             loadingIndicator.Visibility = Visibility.Collapsed;
             // Fills the text box with the stored server address so the operator edits the current
             // value.
-            String hostname = BrivevexConfig.GetServerSettingURL();
-            txtServerURL.Text = hostname;
+            txtServerURL.Text = BrivevexConfig.GetServerSettingURL();
 
             gridDeviceIDVerification.Visibility = Visibility.Collapsed;
             gridServerSetting.Visibility = Visibility.Visible;
