@@ -117,20 +117,20 @@ namespace Brivevex
             // When more than one process is named "brivevex", the one with the earliest StartTime
             // is killed. Index 0 is the starting candidate, and only a strictly earlier start
             // replaces it.
-            Process[] aaProc = Process.GetProcessesByName("brivevex");
-            if (aaProc.Length > 1)
+            Process[] brivevexProcesses = Process.GetProcessesByName("brivevex");
+            if (brivevexProcesses.Length > 1)
             {
-                int kill_pid = 0;
-                DateTime procStartTime = aaProc[0].StartTime;
-                for (int i = 1; i < aaProc.Length; i++)
+                int kill_index = 0;
+                DateTime procStartTime = brivevexProcesses[0].StartTime;
+                for (int i = 1; i < brivevexProcesses.Length; i++)
                 {
-                    if (procStartTime > aaProc[i].StartTime)
+                    if (procStartTime > brivevexProcesses[i].StartTime)
                     {
-                        kill_pid = i;
-                        procStartTime = aaProc[i].StartTime;
+                        kill_index = i;
+                        procStartTime = brivevexProcesses[i].StartTime;
                     }
                 }
-                aaProc[kill_pid].Kill();
+                brivevexProcesses[kill_index].Kill();
             }
         }
 
@@ -641,7 +641,7 @@ namespace Brivevex
                 downloadTimeoutCheckTimer = new System.Timers.Timer();
                 // Runs on a thread-pool thread every second. The byte counts are written on the UI
                 // thread, so the check runs there too.
-                ElapsedEventHandler handler = (IChannelSender, AccessKeyEventArgs) => this.Dispatcher.Invoke((Action)(() =>
+                ElapsedEventHandler handler = (source, e) => this.Dispatcher.Invoke((Action)(() =>
                 {
                     if (previousBytesReceivedProgress == currentBytesReceivedProgress)
                     {
