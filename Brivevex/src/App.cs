@@ -48,14 +48,14 @@ namespace Brivevex
                 {
                     Console.WriteLine("FFMPEG IS NOT EXISTS");
 
-                    MessageBoxResult y = MessageBox.Show(
+                    MessageBoxResult result = MessageBox.Show(
                                 "Please install ffmpeg folder into drive C:// (Read the installation file)",
                                 "Incomplete Installation",
                                 MessageBoxButton.OK,
                                 MessageBoxImage.Warning
                     );
 
-                    if (y == MessageBoxResult.OK)
+                    if (result == MessageBoxResult.OK)
                     {
                         Application.Current.Shutdown();
                     }
