@@ -125,8 +125,7 @@ namespace Brivevex.Helpers
                             // Each timeline's "jsondata" is a JSON document stored as a string, so
                             // it is parsed separately here.
                             string jsondata = (string)targetCampaign["layouts"][i]["blocks"][j]["timelines"][x]["jsondata"];
-                            var obj = System.Json.JsonValue.Parse(jsondata);
-                            var jsonData = obj as JsonObject;
+                            var jsonData = System.Json.JsonValue.Parse(jsondata) as JsonObject;
                             if (jsonData["image"] != null)
                             {
                                 string remoteFile = (string)jsonData["image"]["o"];
@@ -151,8 +150,7 @@ namespace Brivevex.Helpers
                         else if ((string)targetCampaign["layouts"][i]["blocks"][j]["timelines"][x]["feature_name"] == "video")
                         {
                             string jsondata = (string)targetCampaign["layouts"][i]["blocks"][j]["timelines"][x]["jsondata"];
-                            var obj = System.Json.JsonValue.Parse(jsondata);
-                            var jsonData = obj as JsonObject;
+                            var jsonData = System.Json.JsonValue.Parse(jsondata) as JsonObject;
                             string remoteFile = (string)jsonData["src"];
                             if (isCheckLocalFile == true && !isExistsInCache(dictCachedFile, remoteFile))
                             {
@@ -174,8 +172,7 @@ namespace Brivevex.Helpers
                         else if ((string)targetCampaign["layouts"][i]["blocks"][j]["timelines"][x]["feature_name"] == "slideshow")
                         {
                             string jsondata = (string)targetCampaign["layouts"][i]["blocks"][j]["timelines"][x]["jsondata"];
-                            var obj = System.Json.JsonValue.Parse(jsondata);
-                            var jsonData = obj as JsonObject;
+                            var jsonData = System.Json.JsonValue.Parse(jsondata) as JsonObject;
                             // Every slideshow entry is queued as an image.
                             for (int k = 0; k < jsonData["slideshow"].Count; k++)
                             {
@@ -202,8 +199,7 @@ namespace Brivevex.Helpers
                         else if ((string)targetCampaign["layouts"][i]["blocks"][j]["timelines"][x]["feature_name"] == "animation")
                         {
                             string jsondata = (string)targetCampaign["layouts"][i]["blocks"][j]["timelines"][x]["jsondata"];
-                            var obj = System.Json.JsonValue.Parse(jsondata);
-                            var jsonData = obj as JsonObject;
+                            var jsonData = System.Json.JsonValue.Parse(jsondata) as JsonObject;
                             string remoteFile = (string)jsonData["src"];
                             if (isCheckLocalFile == true && !isExistsInCache(dictCachedFile, remoteFile))
                             {
@@ -226,8 +222,7 @@ namespace Brivevex.Helpers
                         else if ((string)targetCampaign["layouts"][i]["blocks"][j]["timelines"][x]["feature_name"] == "video_program")
                         {
                             string jsondata = (string)targetCampaign["layouts"][i]["blocks"][j]["timelines"][x]["jsondata"];
-                            var obj = System.Json.JsonValue.Parse(jsondata);
-                            var jsonData = obj as JsonObject;
+                            var jsonData = System.Json.JsonValue.Parse(jsondata) as JsonObject;
                             for (int k = 0; k < jsonData["videoprogram"].Count; k++)
                             {
                                 // Entries of "videoprogram" are plain URL strings rather than
@@ -260,8 +255,7 @@ namespace Brivevex.Helpers
 
                         {
                             string jsondata = (string)targetCampaign["layouts"][i]["blocks"][j]["timelines"][x]["jsondata"];
-                            var obj = System.Json.JsonValue.Parse(jsondata);
-                            var jsonData = obj as JsonObject;
+                            var jsonData = System.Json.JsonValue.Parse(jsondata) as JsonObject;
                             
 
                             // fontObject.file is read only when the parsed object holds a
@@ -289,8 +283,7 @@ namespace Brivevex.Helpers
                         }else if ((string)targetCampaign["layouts"][i]["blocks"][j]["timelines"][x]["feature_name"] == "mixed_playlist")
                         {
                             string jsondata = (string)targetCampaign["layouts"][i]["blocks"][j]["timelines"][x]["jsondata"];
-                            var obj = System.Json.JsonValue.Parse(jsondata);
-                            var jsonData = obj as JsonObject;
+                            var jsonData = System.Json.JsonValue.Parse(jsondata) as JsonObject;
                             if (jsonData["items"] != null)
                             {
                                 for (int k = 0; k < jsonData["items"].Count; k++)
@@ -341,8 +334,7 @@ namespace Brivevex.Helpers
                         else if ((string)targetCampaign["layouts"][i]["blocks"][j]["timelines"][x]["feature_name"] == "pdf")
                         {
                             string jsondata = (string)targetCampaign["layouts"][i]["blocks"][j]["timelines"][x]["jsondata"];
-                            var obj = System.Json.JsonValue.Parse(jsondata);
-                            var jsonData = obj as JsonObject;
+                            var jsonData = System.Json.JsonValue.Parse(jsondata) as JsonObject;
                             string remoteFile = (string)jsonData["src"];
                             if (isCheckLocalFile == true && !isExistsInCache(dictCachedFile, remoteFile))
                             {
