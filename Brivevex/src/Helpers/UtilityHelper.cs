@@ -54,7 +54,7 @@ namespace Brivevex.Helpers
             {
                 try
                 {
-                    var obj = JsonValue.Parse(strInput);
+                    JsonValue.Parse(strInput);
                     return true;
                 }
                 catch (JsonReaderException jex)
