@@ -57,7 +57,7 @@ namespace Brivevex.Control.Slideshow
                     {
                         // Seconds are rounded, so 2500 ms gives 2 because Math.Round rounds halves
                         // to even.
-                        AdsDisplayReport adsDisplayReport = new AdsDisplayReport((string)((JsonValue)mSlideshowMetadata[currentDataImage])["content_uuid"], (string)((JsonValue)mSlideshowMetadata[currentDataImage])["content_name"], tsStartShowing, endTime, (int)Math.Round(totalTime / (float)1000));
+                        AdsDisplayReport adsDisplayReport = new AdsDisplayReport((string)mSlideshowMetadata[currentDataImage]["content_uuid"], (string)mSlideshowMetadata[currentDataImage]["content_name"], tsStartShowing, endTime, (int)Math.Round(totalTime / (float)1000));
                         AdsDisplayReport.insert(adsDisplayReport);
                     }
                     tsStartShowing = -1;

@@ -81,7 +81,7 @@ namespace Brivevex.Control.Slideshow
                     {
                         // The duration is rounded to whole seconds. For example, 4600 ms becomes 5
                         // and 4400 ms becomes 4.
-                        AdsDisplayReport adsDisplayReport = new AdsDisplayReport((string)((JsonValue)mSlideshowMetadata[currentDataImage])["content_uuid"], (string)((JsonValue)mSlideshowMetadata[currentDataImage])["content_name"], tsStartShowing, endTime, (int)Math.Round(totalTime / (float)1000));
+                        AdsDisplayReport adsDisplayReport = new AdsDisplayReport((string)mSlideshowMetadata[currentDataImage]["content_uuid"], (string)mSlideshowMetadata[currentDataImage]["content_name"], tsStartShowing, endTime, (int)Math.Round(totalTime / (float)1000));
                         AdsDisplayReport.insert(adsDisplayReport);
                     }
                     tsStartShowing = -1;
