@@ -92,7 +92,7 @@ namespace Brivevex.Control.Slideshow
                         (string)mSlideshowMetadata[currentDataImage]["content_name"],
                         tsStartShowing,
                         tsStopShowing,
-                        (int)Math.Round((float)(duration / 1000f))
+                        (int)Math.Round(duration / 1000f)
                         );
 
                         AdsDisplayReport.insert(report);
@@ -170,13 +170,13 @@ namespace Brivevex.Control.Slideshow
                     // next becomes 1.
                     if (dataDirection == "right")
                     {
-                        currentDataImage = (int)currentDataImage + 1;
+                        currentDataImage = currentDataImage + 1;
                         if (currentDataImage >= dataImage.Length)
                         {
                             currentDataImage = 0; // return to start
                         }
 
-                        nextDataImage = (int)currentDataImage + 1;
+                        nextDataImage = currentDataImage + 1;
                         if (nextDataImage >= dataImage.Length)
                         {
                             nextDataImage = 0; // return to start
@@ -184,16 +184,16 @@ namespace Brivevex.Control.Slideshow
                     }
                     else
                     {
-                        currentDataImage = (int)currentDataImage - 1;
+                        currentDataImage = currentDataImage - 1;
                         if (currentDataImage < 0)
                         {
-                            currentDataImage = (int)dataImage.Length - 1;
+                            currentDataImage = dataImage.Length - 1;
                         }
 
-                        nextDataImage = (int)currentDataImage - 1;
+                        nextDataImage = currentDataImage - 1;
                         if (nextDataImage < 0)
                         {
-                            nextDataImage = (int)dataImage.Length - 1;
+                            nextDataImage = dataImage.Length - 1;
                         }
                     }
 

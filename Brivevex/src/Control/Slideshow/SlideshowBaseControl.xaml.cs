@@ -57,7 +57,7 @@ namespace Brivevex.Control.Slideshow
                     // The cache maps a remote "src" to a file name relative to the local
                     // directory. The concatenation is treated as an absolute URI when the image is
                     // loaded.
-                    dataImage[i] = (String)BrivevexConfig.LOCAL_DIRECTORY + cachedDownloadFiles[(string)slideshow[i]["src"]];
+                    dataImage[i] = BrivevexConfig.LOCAL_DIRECTORY + cachedDownloadFiles[(string)slideshow[i]["src"]];
                     mSlideshowMetadata[i] = (JsonObject)slideshow[i];
                 }
             }
@@ -75,12 +75,12 @@ namespace Brivevex.Control.Slideshow
             // Image control 1 starts as the visible slide. The hide/show cycle starts from it, and
             // control 2 is preloaded with the following slide.
             int i = 1;
-            SetImageControlAnimation(myImageControl1, (int)currentDataImage);
+            SetImageControlAnimation(myImageControl1, currentDataImage);
             // Any direction other than "right" steps backwards through the list. With 3 images and
             // current 0, the next index wraps to 2.
             if (dataDirection == "right")
             {
-                nextDataImage = (int)currentDataImage + 1;
+                nextDataImage = currentDataImage + 1;
                 if (nextDataImage >= dataImage.Length)
                 {
                     nextDataImage = 0; // return to start
@@ -88,13 +88,13 @@ namespace Brivevex.Control.Slideshow
             }
             else
             {
-                nextDataImage = (int)currentDataImage - 1;
+                nextDataImage = currentDataImage - 1;
                 if (nextDataImage < 0)
                 {
-                    nextDataImage = (int)dataImage.Length - 1;
+                    nextDataImage = dataImage.Length - 1;
                 }
             }
-            SetImageControlAnimation(myImageControl2, (int)nextDataImage);
+            SetImageControlAnimation(myImageControl2, nextDataImage);
 
             RunAnimationHide(i);
         }
@@ -265,7 +265,7 @@ namespace Brivevex.Control.Slideshow
                     (string)mSlideshowMetadata[currentDataImage]["content_name"],
                     tsStartShowing,
                     tsStopShowing,
-                    (int)Math.Round((float)(duration / 1000f))
+                    (int)Math.Round(duration / 1000f)
                     );
 
                     AdsDisplayReport.insert(report);

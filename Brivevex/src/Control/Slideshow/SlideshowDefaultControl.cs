@@ -87,7 +87,7 @@ namespace Brivevex.Control.Slideshow
                                 (string)mSlideshowMetadata[currentDataImage]["content_name"],
                                tsStartShowing,
                                now,
-                               (int)Math.Round((Double)(duration / 1000f)));
+                               (int)Math.Round(duration / 1000f));
                             AdsDisplayReport.insert(adsDisplayReport);
                         }
                         tsStartShowing = -1;

@@ -93,7 +93,7 @@ namespace Brivevex.Control.Slideshow
                             mSlideshowMetadata[currentDataImage]["content_name"],
                             tsStartShowing,
                             tsEnd,
-                            (int)Math.Round((float)(tsDurationMilis / 1000f))
+                            (int)Math.Round(tsDurationMilis / 1000f)
                         );
 
                         AdsDisplayReport.insert(adsDisplayReport);
