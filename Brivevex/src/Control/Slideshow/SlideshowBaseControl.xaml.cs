@@ -74,7 +74,7 @@ namespace Brivevex.Control.Slideshow
 
             // Image control 1 starts as the visible slide. The hide/show cycle starts from it, and
             // control 2 is preloaded with the following slide.
-            int i = 1;
+            int currentImage = 1;
             SetImageControlAnimation(myImageControl1, currentDataImage);
             // Any direction other than "right" steps backwards through the list. With 3 images and
             // current 0, the next index wraps to 2.
@@ -96,7 +96,7 @@ namespace Brivevex.Control.Slideshow
             }
             SetImageControlAnimation(myImageControl2, nextDataImage);
 
-            RunAnimationHide(i);
+            RunAnimationHide(currentImage);
         }
 
         protected void SetImageControlAnimation(Image myImage, int targetDataImage)
