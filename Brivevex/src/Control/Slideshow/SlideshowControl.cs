@@ -131,11 +131,11 @@ namespace Brivevex.Control.Slideshow
             {
                 // With the default cache option the file may still be held open by the bitmap, so
                 // the IOException from the delete is caught.
-                BitmapImage bi3 = new BitmapImage();
-                bi3.BeginInit();
-                bi3.UriSource = new Uri(filePath, UriKind.Absolute);
-                bi3.EndInit();
-                myImage.Source = bi3;
+                BitmapImage bitmapImage = new BitmapImage();
+                bitmapImage.BeginInit();
+                bitmapImage.UriSource = new Uri(filePath, UriKind.Absolute);
+                bitmapImage.EndInit();
+                myImage.Source = bitmapImage;
             }
             catch (Exception error) when (error is NotSupportedException || error is FileNotFoundException)
             {
