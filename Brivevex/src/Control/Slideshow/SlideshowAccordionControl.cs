@@ -84,12 +84,12 @@ namespace Brivevex.Control.Slideshow
                 animationPreShow.To = 1;
                 animationPreShow.Duration = new Duration(TimeSpan.FromSeconds(1));
 
-                Storyboard storyBrdShwop = new Storyboard();
-                storyBrdShwop.Children.Add(animationPreShow);
-                Storyboard.SetTarget(storyBrdShwop, myImage);
-                Storyboard.SetTargetProperty(storyBrdShwop,
+                Storyboard storyBrdShow = new Storyboard();
+                storyBrdShow.Children.Add(animationPreShow);
+                Storyboard.SetTarget(storyBrdShow, myImage);
+                Storyboard.SetTargetProperty(storyBrdShow,
                                              new PropertyPath(Image.OpacityProperty));
-                storyBrdShwop.Completed += (object ev, EventArgs id) =>
+                storyBrdShow.Completed += (object ev, EventArgs id) =>
                 {
                     myImage.Opacity = 1;
 
@@ -142,7 +142,7 @@ namespace Brivevex.Control.Slideshow
                     }
                 };
 
-                storyBrdShwop.Begin();
+                storyBrdShow.Begin();
                
                 // This swap changes only the local copy; the other control starts unfolding at the
                 // same moment this one collapses.
