@@ -72,15 +72,15 @@ namespace Brivevex.Control.Slideshow
 
                 // The shared animation shrinks the image from full size to nothing about its
                 // center.
-                DoubleAnimation xzAnimation = new DoubleAnimation();
-                xzAnimation.From = 1;
-                xzAnimation.To = 0;
-                xzAnimation.Duration = new Duration(TimeSpan.FromSeconds(1));
+                DoubleAnimation scaleAnimation = new DoubleAnimation();
+                scaleAnimation.From = 1;
+                scaleAnimation.To = 0;
+                scaleAnimation.Duration = new Duration(TimeSpan.FromSeconds(1));
 
                 // Set ScaleTransform for Scale Effect
                 ScaleTransform sta = new ScaleTransform();
-                sta.BeginAnimation(ScaleTransform.ScaleXProperty, xzAnimation);
-                sta.BeginAnimation(ScaleTransform.ScaleYProperty, xzAnimation);
+                sta.BeginAnimation(ScaleTransform.ScaleXProperty, scaleAnimation);
+                sta.BeginAnimation(ScaleTransform.ScaleYProperty, scaleAnimation);
                 myImage.RenderTransformOrigin = new System.Windows.Point(0.5, 0.5);
                 myImage.RenderTransform = sta;
 
@@ -186,17 +186,17 @@ namespace Brivevex.Control.Slideshow
             }
 
             // Set sacle animation
-            DoubleAnimation xzAnimation = new DoubleAnimation();
+            DoubleAnimation scaleAnimation = new DoubleAnimation();
             // The incoming image grows from scale 0 to full size; it is never hidden in this
             // control, so no Visibility change is needed.
-            xzAnimation.From = 0;
-            xzAnimation.To = 1;
-            xzAnimation.Duration = new Duration(TimeSpan.FromSeconds(1));
+            scaleAnimation.From = 0;
+            scaleAnimation.To = 1;
+            scaleAnimation.Duration = new Duration(TimeSpan.FromSeconds(1));
 
             // Set ScaleTransform for Scale Effect
             ScaleTransform sta = new ScaleTransform();
-            sta.BeginAnimation(ScaleTransform.ScaleXProperty, xzAnimation);
-            sta.BeginAnimation(ScaleTransform.ScaleYProperty, xzAnimation);
+            sta.BeginAnimation(ScaleTransform.ScaleXProperty, scaleAnimation);
+            sta.BeginAnimation(ScaleTransform.ScaleYProperty, scaleAnimation);
             myImage.RenderTransformOrigin = new System.Windows.Point(0.5, 0.5);
             myImage.RenderTransform = sta;
 
