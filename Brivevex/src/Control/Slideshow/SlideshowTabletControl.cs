@@ -110,24 +110,24 @@ namespace Brivevex.Control.Slideshow
 
                 // The exit tilt leans the image by 10 degrees of Y-skew over one second: -10 going
                 // right and +10 going left.
-                DoubleAnimation sraAnimation = new DoubleAnimation();
+                DoubleAnimation skewAnimation = new DoubleAnimation();
                 if (dataDirection == "right")
                 {
-                    sraAnimation.From = 0;
-                    sraAnimation.To = -10;
+                    skewAnimation.From = 0;
+                    skewAnimation.To = -10;
                 }
                 else
                 {
-                    sraAnimation.From = 0;
-                    sraAnimation.To = 10;
+                    skewAnimation.From = 0;
+                    skewAnimation.To = 10;
                 }
 
-                sraAnimation.Duration = new Duration(TimeSpan.FromSeconds(1));
+                skewAnimation.Duration = new Duration(TimeSpan.FromSeconds(1));
 
-                SkewTransform sra = new SkewTransform();
-                sra.BeginAnimation(
+                SkewTransform skewTransform = new SkewTransform();
+                skewTransform.BeginAnimation(
                     SkewTransform.AngleYProperty,
-                    sraAnimation);
+                    skewAnimation);
 
                 // The outgoing image slides one full grid width, to the left going right and to
                 // the right going left.
@@ -168,7 +168,7 @@ namespace Brivevex.Control.Slideshow
                 // The skew is added before the translate, so the tilt is applied first and the
                 // shift is not itself skewed.
                 TransformGroup transformGroup = new TransformGroup();
-                transformGroup.Children.Add(sra);
+                transformGroup.Children.Add(skewTransform);
                 transformGroup.Children.Add(tra);
 
                 myImage.RenderTransformOrigin = new System.Windows.Point(0.5, 0.5);
@@ -282,24 +282,24 @@ namespace Brivevex.Control.Slideshow
 
             // The entry tilt mirrors the exit: it starts at a 5-degree skew and settles to 0. The
             // sign is opposite to the exit tilt for each direction.
-            DoubleAnimation sraAnimation = new DoubleAnimation();
+            DoubleAnimation skewAnimation = new DoubleAnimation();
             if (dataDirection == "right")
             {
-                sraAnimation.From = 5;
-                sraAnimation.To = 0;
+                skewAnimation.From = 5;
+                skewAnimation.To = 0;
             }
             else
             {
-                sraAnimation.From = -5;
-                sraAnimation.To = 0;
+                skewAnimation.From = -5;
+                skewAnimation.To = 0;
             }
 
-            sraAnimation.Duration = new Duration(TimeSpan.FromSeconds(1));
+            skewAnimation.Duration = new Duration(TimeSpan.FromSeconds(1));
 
-            SkewTransform sra = new SkewTransform();
-            sra.BeginAnimation(
+            SkewTransform skewTransform = new SkewTransform();
+            skewTransform.BeginAnimation(
                 SkewTransform.AngleYProperty,
-                sraAnimation);
+                skewAnimation);
 
             // The incoming image enters from the side opposite the exit, so the two images move
             // together as a single swipe.
@@ -338,7 +338,7 @@ namespace Brivevex.Control.Slideshow
             tra.BeginAnimation(TranslateTransform.YProperty, yAnimation);
 
             TransformGroup transformGroup = new TransformGroup();
-            transformGroup.Children.Add(sra);
+            transformGroup.Children.Add(skewTransform);
             transformGroup.Children.Add(tra);
 
             myImage.RenderTransformOrigin = new System.Windows.Point(0.5, 0.5);
