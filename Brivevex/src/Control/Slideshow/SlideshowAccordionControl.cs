@@ -89,7 +89,7 @@ namespace Brivevex.Control.Slideshow
                 Storyboard.SetTarget(storyBrdShow, myImage);
                 Storyboard.SetTargetProperty(storyBrdShow,
                                              new PropertyPath(Image.OpacityProperty));
-                storyBrdShow.Completed += (object ev, EventArgs id) =>
+                storyBrdShow.Completed += (object s, EventArgs ev) =>
                 {
                     myImage.Opacity = 1;
 
@@ -214,7 +214,7 @@ namespace Brivevex.Control.Slideshow
             Storyboard.SetTarget(storyBrd, myImage);
             Storyboard.SetTargetProperty(storyBrd,
                                          new PropertyPath(Image.OpacityProperty));
-            storyBrd.Completed += (object e, EventArgs s) =>
+            storyBrd.Completed += (object s, EventArgs e) =>
             {
                 // Milliseconds since 1970 computed from the local clock and then minus the local
                 // UTC offset, which gives a UTC-based epoch timestamp recording when this picture

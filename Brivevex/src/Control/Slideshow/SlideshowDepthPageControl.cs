@@ -288,7 +288,7 @@ namespace Brivevex.Control.Slideshow
             myStoryboardImage.Children.Add(myDoubleAnimImage);
             Storyboard.SetTarget(myStoryboardImage, myImage);
             Storyboard.SetTargetProperty(myStoryboardImage, new PropertyPath(System.Windows.Controls.Image.OpacityProperty));
-            myStoryboardImage.Completed += delegate (object e, EventArgs s)
+            myStoryboardImage.Completed += delegate (object s, EventArgs e)
             {
                 // Uses the same UTC-epoch milliseconds as the end stamp. The duration therefore
                 // counts only the hold, not the 1 s entry animation.

@@ -40,7 +40,7 @@ namespace Brivevex.Control.Slideshow
             myStoryboard.Children.Add(myDoubleAnim);
             Storyboard.SetTarget(myStoryboard, myImage);
             Storyboard.SetTargetProperty(myStoryboard, new PropertyPath(System.Windows.Controls.Image.OpacityProperty));
-            myStoryboard.Completed += delegate (object e, EventArgs s) 
+            myStoryboard.Completed += delegate (object s, EventArgs e) 
             {
                 // Reports only a showing that has a recorded start and an entry in the metadata.
                 // The start is cleared to -1 so the same showing is not reported again.
@@ -167,7 +167,7 @@ namespace Brivevex.Control.Slideshow
             myStoryboard.Children.Add(myDoubleAnim);
             Storyboard.SetTarget(myStoryboard, myImage);
             Storyboard.SetTargetProperty(myStoryboard, new PropertyPath(System.Windows.Controls.Image.OpacityProperty));
-            myStoryboard.Completed += delegate (object e, EventArgs s)
+            myStoryboard.Completed += delegate (object s, EventArgs e)
             {
                 // Start stamp in epoch milliseconds UTC, taken after the fade-in has finished.
                 tsStartShowing = (long)((DateTime.Now.Subtract(new DateTime(1970, 1, 1))).TotalMilliseconds - TimeZoneInfo.Local.GetUtcOffset(DateTime.UtcNow).TotalMilliseconds);

@@ -39,7 +39,7 @@ namespace Brivevex.Control.Slideshow
             myStoryboard.Children.Add(myDoubleAnim);
             Storyboard.SetTarget(myStoryboard, myImage);
             Storyboard.SetTargetProperty(myStoryboard, new PropertyPath(System.Windows.Controls.Image.OpacityProperty));
-            myStoryboard.Completed += delegate (object e, EventArgs s)
+            myStoryboard.Completed += delegate (object s, EventArgs e)
             {
                 // Reports only when a start time is set and metadata exists for the index. The
                 // start is then reset to -1.
@@ -196,7 +196,7 @@ namespace Brivevex.Control.Slideshow
             myStoryboardImage.Children.Add(myDoubleAnimImage);
             Storyboard.SetTarget(myStoryboardImage, myImage);
             Storyboard.SetTargetProperty(myStoryboardImage, new PropertyPath(System.Windows.Controls.Image.OpacityProperty));
-            myStoryboardImage.Completed += delegate (object e, EventArgs s)
+            myStoryboardImage.Completed += delegate (object s, EventArgs e)
             {
                 // Stamped in epoch milliseconds UTC after the expansion, so only the hold is
                 // measured.

@@ -85,7 +85,7 @@ namespace Brivevex.Control.Slideshow
 
             // Subscribe to the Completed event.
             myHideStoryboard.Completed += new System.EventHandler(
-                (object e, EventArgs s) =>
+                (object s, EventArgs e) =>
                 {
                     // Reports only when reporting is on, metadata exists for the current index,
                     // and a start time was stored by the show step. The -1 check keeps a display
@@ -199,7 +199,7 @@ namespace Brivevex.Control.Slideshow
 
                     // Subscribe to the Completed event.
                     mShowStoryboard.Completed += new System.EventHandler(
-                            (object id, EventArgs or) =>
+                            (object sender, EventArgs ev) =>
                             {
                                 // The exit timer owns opacity while it runs; after it completes
                                 // the value is set explicitly to full opacity.
@@ -395,7 +395,7 @@ namespace Brivevex.Control.Slideshow
 
             // Subscribe to the Completed event.
             myShowStoryboard.Completed += new System.EventHandler(
-                    (object e, EventArgs s) =>
+                    (object s, EventArgs e) =>
                     {
 
                         // The start of the reported display time is taken only after the entry

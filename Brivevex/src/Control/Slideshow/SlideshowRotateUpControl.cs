@@ -82,7 +82,7 @@ namespace Brivevex.Control.Slideshow
 
             // Subscribe to the Completed event.
             myHideStoryboard.Completed += new System.EventHandler(
-                (object e, EventArgs s) =>
+                (object s, EventArgs e) =>
                 {
                     // Reports only when reporting is on, metadata covers the current index, and a
                     // start time is pending. Resetting it to -1 prevents a double report.
@@ -190,7 +190,7 @@ namespace Brivevex.Control.Slideshow
 
                     // Subscribe to the Completed event.
                     mShowStoryboard.Completed += new System.EventHandler(
-                            (object id, EventArgs or) =>
+                            (object sender, EventArgs ev) =>
                             {
                                 myImage.Opacity = 1.0;
 
@@ -376,7 +376,7 @@ namespace Brivevex.Control.Slideshow
 
             // Subscribe to the Completed event.
             myShowStoryboard.Completed += new System.EventHandler(
-                    (object e, EventArgs s) =>
+                    (object s, EventArgs e) =>
                     {
 
                         // Display time starts only after the entry, so the one-second swing is not
