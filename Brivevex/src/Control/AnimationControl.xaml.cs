@@ -40,11 +40,11 @@ namespace Brivevex.Control
             {
                 // BitmapImage decodes the first frame only; ImageBehavior plays every frame of an
                 // animated source, so the bitmap is passed to it and not set as Source directly.
-                BitmapImage imageURL = new BitmapImage();
-                imageURL.BeginInit();
-                imageURL.UriSource = new Uri(url, UriKind.Absolute);
-                imageURL.EndInit();
-                ImageBehavior.SetAnimatedSource(myImageControl, imageURL);
+                BitmapImage bitmapImage = new BitmapImage();
+                bitmapImage.BeginInit();
+                bitmapImage.UriSource = new Uri(url, UriKind.Absolute);
+                bitmapImage.EndInit();
+                ImageBehavior.SetAnimatedSource(myImageControl, bitmapImage);
             }
             catch (Exception e) when (e is NotSupportedException || e is FileNotFoundException)
             {

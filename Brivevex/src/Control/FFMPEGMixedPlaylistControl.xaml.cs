@@ -207,12 +207,12 @@ namespace Brivevex.Control
                 long duration = tsStopShowing - tsStartShowing;
                 if (duration > 0)
                 {
-                    Brivevex.Models.MixedMedia mMetadata = (Brivevex.Models.MixedMedia)mixedMediaItems[shownMediaIndex];
+                    Brivevex.Models.MixedMedia shownMedia = (Brivevex.Models.MixedMedia)mixedMediaItems[shownMediaIndex];
                     // Milliseconds rounded to whole seconds, e.g. 2499 ms gives 2 and 2500 ms
                     // gives 3.
                     int durationInSecond = (int)Math.Round(duration / 1000f);
 
-                    Brivevex.Models.AdsDisplayReport report = new Brivevex.Models.AdsDisplayReport(mMetadata.content_uuid, mMetadata.content_name, tsStartShowing, tsStopShowing, durationInSecond);
+                    Brivevex.Models.AdsDisplayReport report = new Brivevex.Models.AdsDisplayReport(shownMedia.content_uuid, shownMedia.content_name, tsStartShowing, tsStopShowing, durationInSecond);
                     // Save
                     Brivevex.Models.AdsDisplayReport.insert(report);
                 }
@@ -277,14 +277,14 @@ namespace Brivevex.Control
 
             try
             {
-                BitmapImage logo = new BitmapImage();
-                logo.BeginInit();
+                BitmapImage bitmapImage = new BitmapImage();
+                bitmapImage.BeginInit();
                 System.Console.WriteLine(" - SOURCE: " + mediaItem.source);
                 System.Console.WriteLine(" - LOCAL SOURCE: " + mediaItem.localSource);
                 System.Console.WriteLine(" - SLIDESHOW DURATION: " + mediaItem.image_slide_time.ToString());
-                logo.UriSource = new Uri(mediaItem.localSource, UriKind.Absolute);
-                logo.EndInit();
-                myImage.Source = logo;
+                bitmapImage.UriSource = new Uri(mediaItem.localSource, UriKind.Absolute);
+                bitmapImage.EndInit();
+                myImage.Source = bitmapImage;
 
 
                 // image_slide_time is in seconds; a value of 0 makes the Timer constructor throw
@@ -509,10 +509,10 @@ namespace Brivevex.Control
                 long duration = tsStopShowing - tsStartShowing;
                 if (duration > 0)
                 {
-                    Brivevex.Models.MixedMedia mMetadata = (Brivevex.Models.MixedMedia)mixedMediaItems[currentMediaIndex];
+                    Brivevex.Models.MixedMedia shownMedia = (Brivevex.Models.MixedMedia)mixedMediaItems[currentMediaIndex];
                     int durationInSecond = (int)Math.Round(duration / 1000f);
 
-                    Brivevex.Models.AdsDisplayReport report = new Brivevex.Models.AdsDisplayReport(mMetadata.content_uuid, mMetadata.content_name, tsStartShowing, tsStopShowing, durationInSecond);
+                    Brivevex.Models.AdsDisplayReport report = new Brivevex.Models.AdsDisplayReport(shownMedia.content_uuid, shownMedia.content_name, tsStartShowing, tsStopShowing, durationInSecond);
                     // Save
                     Brivevex.Models.AdsDisplayReport.insert(report);
                 }

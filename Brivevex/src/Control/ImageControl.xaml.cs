@@ -130,11 +130,11 @@ namespace Brivevex.Control
             System.Console.WriteLine("URL: " + url);
             try
             {
-                BitmapImage logo = new BitmapImage();
-                logo.BeginInit();
-                logo.UriSource = new Uri(url, UriKind.Absolute);
-                logo.EndInit();
-                myImageControl.Source = logo;
+                BitmapImage bitmapImage = new BitmapImage();
+                bitmapImage.BeginInit();
+                bitmapImage.UriSource = new Uri(url, UriKind.Absolute);
+                bitmapImage.EndInit();
+                myImageControl.Source = bitmapImage;
             }
             catch (Exception ex) when (ex is NotSupportedException || ex is FileNotFoundException)
             {

@@ -26,14 +26,14 @@ namespace Brivevex.Control
 
             // libvlc binaries are loaded from libvlc\win-x86 or win-x64 under the working
             // directory, picked by process bitness.
-            var currentDirectory = new DirectoryInfo(Path.Combine(Directory.GetCurrentDirectory(), "libvlc", IntPtr.Size == 4 ? "win-x86" : "win-x64"));
+            var libvlcDirectory = new DirectoryInfo(Path.Combine(Directory.GetCurrentDirectory(), "libvlc", IntPtr.Size == 4 ? "win-x86" : "win-x64"));
 
             var options = new string[]
             {
                 // VLC options can be given here. Please refer to the VLC command line documentation.
             };
             // A player is created on every call, so this should be called once per control.
-            myMediaElement.SourceProvider.CreatePlayer(currentDirectory, options);
+            myMediaElement.SourceProvider.CreatePlayer(libvlcDirectory, options);
             myMediaElement.SourceProvider.MediaPlayer.Play(url);
         }
 
