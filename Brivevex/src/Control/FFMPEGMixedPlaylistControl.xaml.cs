@@ -337,8 +337,7 @@ namespace Brivevex.Control
             try
             {
                 System.Console.WriteLine("SOURCE: " + mediaItem.source);
-                Uri uri = new Uri(mediaItem.source, UriKind.Absolute);
-                myWebBrowser.Navigate(uri);
+                myWebBrowser.Navigate(new Uri(mediaItem.source, UriKind.Absolute));
 
                 // website_time is in seconds and must be above zero for the Timer constructor.
                 websiteTimer = new System.Timers.Timer(mediaItem.website_time * 1000);

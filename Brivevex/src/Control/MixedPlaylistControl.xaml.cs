@@ -306,9 +306,8 @@ namespace Brivevex.Control
             System.Console.WriteLine("PLAYING NEXT WEBSITE");
             try { 
                 System.Console.WriteLine("SOURCE: " + mixedMediaItem.source);
-                Uri webSiteSource = new Uri(mixedMediaItem.source, UriKind.Absolute);
 
-                showWebsite(webSiteSource);
+                showWebsite(new Uri(mixedMediaItem.source, UriKind.Absolute));
                 // website_time is in seconds and follows the same positive-interval rule as the
                 // image timer.
                 websiteTimer = new System.Timers.Timer(mixedMediaItem.website_time * 1000);
