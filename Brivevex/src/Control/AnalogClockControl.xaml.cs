@@ -59,9 +59,7 @@ namespace Brivevex.Control
             dynamic scriptEl = doc.createElement("script");
             scriptEl.type = "text/javascript";
 
-            string readString = @"window.onerror = function(msg,url,line) {return true;}";//inhibit javascript errors
-
-            scriptEl.text = readString;
+            scriptEl.text = @"window.onerror = function(msg,url,line) {return true;}";//inhibit javascript errors
 
             doc.head.appendChild(scriptEl);
         }

@@ -47,7 +47,7 @@ namespace Brivevex.Control
         {
             // The font size scales with width: size 14 on a 500px control gives 14/7*5 = 10, and
             // subtitles get 10-3 = 7. A small width can make the subtitle size zero or negative.
-            int defaultSize = (int)((double)this.fontSize / 7.0 * ((double)this.ActualWidth / 100.0));
+            int defaultSize = (int)(this.fontSize / 7.0 * (this.ActualWidth / 100.0));
             int smallFontSize = defaultSize - 3;
             Console.WriteLine("ACTUAL WIDTH: " + this.ActualWidth.ToString() + ", BASE FONT SIZE: " + defaultSize.ToString());
             this.buildingDirectories = new List<InfoTableData>();

@@ -184,7 +184,7 @@ namespace Brivevex.Control
                 Guid IID_IWebBrowserApp = new Guid("0002DF05-0000-0000-C000-000000000046");
                 Guid IID_IWebBrowser2 = new Guid("D30C1661-CDAF-11d0-8A3E-00C04FC9E26E");
 
-                object webBrowser = new object();
+                object webBrowser;
                 sp.QueryService(ref IID_IWebBrowserApp, ref IID_IWebBrowser2, out webBrowser);
                 if (webBrowser != null)
                 {

@@ -70,7 +70,7 @@ namespace Brivevex.Control.MeetingRoom
             // Scales the configured size by control width: fontSize 14 at ActualWidth 500 gives
             // (14/7)*(500/100) = 10. Runs on Loaded, so setFontSize must be called before the
             // control loads or the sizes stay 0.
-            baseFontSize = (int) (((fontSize * 1.0) / 7.0) * ((ActualWidth * 1.0) / 100.0));
+            baseFontSize = (int) ((fontSize / 7.0) * (ActualWidth / 100.0));
             subtitleFontSize = baseFontSize - 1;
             agendaFontSize = baseFontSize - 3;
 
