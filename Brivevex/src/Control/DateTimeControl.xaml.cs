@@ -13,7 +13,7 @@ namespace Brivevex.Control
     /// </summary>
     public partial class DateTimeControl : System.Windows.Controls.UserControl
     {
-        private System.Windows.Interactivity.BehaviorCollection behavior;
+        private System.Windows.Interactivity.BehaviorCollection behaviors;
         private ScaleFontInsideBorderBehavior scaleFontBehavior;
         private string format = null;
         private bool isViewLoaded = false;
@@ -60,9 +60,9 @@ namespace Brivevex.Control
             Application.Current.Dispatcher.Invoke(() => {
                 // After the first tick the scale-font behaviour is detached, so the size it chose
                 // at load stays fixed and does not change as the text length changes every second.
-                if (behavior != null)
+                if (behaviors != null)
                 {
-                    behavior.Remove(this.scaleFontBehavior);
+                    behaviors.Remove(this.scaleFontBehavior);
                 }
                 DisplayDateTimeOnLabel();
             });
@@ -166,11 +166,11 @@ namespace Brivevex.Control
             // the first draw made only on the first.
             if (this.isViewLoaded)
                 return;
-            behavior = Interaction.GetBehaviors(myLabel);
+            behaviors = Interaction.GetBehaviors(myLabel);
             scaleFontBehavior = new ScaleFontInsideBorderBehavior();
             scaleFontBehavior.MaxFontSize = 320;
             scaleFontBehavior.MinFontSize = 4;
-            behavior.Add(this.scaleFontBehavior);
+            behaviors.Add(this.scaleFontBehavior);
 
             if (!this.isViewLoaded)
             {

@@ -192,10 +192,10 @@ namespace Brivevex.Control
             };
 
 
-            Style visibilityStyle = new Style(typeof(TextBlock));
-            visibilityStyle.Setters.Add(setter);
+            Style shadowStyle = new Style(typeof(TextBlock));
+            shadowStyle.Setters.Add(setter);
 
-            myLabel.Style = visibilityStyle;
+            myLabel.Style = shadowStyle;
         }
 
 

@@ -195,7 +195,7 @@ namespace Brivevex.Control.MeetingRoom
 
         private void filterAgendaAndShow()
         {
-            Dictionary<string, Boolean> roomNameOnByView = new Dictionary<string, bool>();
+            Dictionary<string, Boolean> shownRoomUuids = new Dictionary<string, bool>();
             showingAgendas = new List<MeetingRoomAgenda>();
 
             // filter all agendas by options
@@ -214,7 +214,7 @@ namespace Brivevex.Control.MeetingRoom
 
                     // Agendas are checked in allAgendas order, not start time, so the one kept per
                     // room is the first upcoming one in that order.
-                    if (roomNameOnByView.ContainsKey(allAgendas[i].meetingRoom.uuid))
+                    if (shownRoomUuids.ContainsKey(allAgendas[i].meetingRoom.uuid))
                     {
                         Console.WriteLine("         - Already has this room to show");
                         continue;
@@ -287,7 +287,7 @@ namespace Brivevex.Control.MeetingRoom
                     {
                         // The room is marked only once one of its agendas is shown, so past
                         // agendas of a room do not block a later one.
-                        roomNameOnByView[allAgendas[i].meetingRoom.uuid] = true;
+                        shownRoomUuids[allAgendas[i].meetingRoom.uuid] = true;
                     }
                 }
                 else

@@ -62,25 +62,25 @@ namespace Brivevex.Control.WeatherForecast
             resizeTextSize(this.txtCurrentDesc, 4, (int)(this.ActualWidth / 23));
             // Every forecast label shares one cap so the five columns line up. If the tile is
             // narrower than 112, this cap drops below the minimum of 4.
-            int samllSizeText = (int)(this.ActualWidth / 28);
+            int smallSizeText = (int)(this.ActualWidth / 28);
 
-            resizeTextSize(this.txtDay1, 4, samllSizeText);
-            resizeTextSize(this.txtDay2, 4, samllSizeText);
-            resizeTextSize(this.txtDay3, 4, samllSizeText);
-            resizeTextSize(this.txtDay4, 4, samllSizeText);
-            resizeTextSize(this.txtDay5, 4, samllSizeText);
+            resizeTextSize(this.txtDay1, 4, smallSizeText);
+            resizeTextSize(this.txtDay2, 4, smallSizeText);
+            resizeTextSize(this.txtDay3, 4, smallSizeText);
+            resizeTextSize(this.txtDay4, 4, smallSizeText);
+            resizeTextSize(this.txtDay5, 4, smallSizeText);
 
-            resizeTextSize(this.txtMaxTemp1, 4, samllSizeText);
-            resizeTextSize(this.txtMaxTemp2, 4, samllSizeText);
-            resizeTextSize(this.txtMaxTemp3, 4, samllSizeText);
-            resizeTextSize(this.txtMaxTemp4, 4, samllSizeText);
-            resizeTextSize(this.txtMaxTemp5, 4, samllSizeText);
+            resizeTextSize(this.txtMaxTemp1, 4, smallSizeText);
+            resizeTextSize(this.txtMaxTemp2, 4, smallSizeText);
+            resizeTextSize(this.txtMaxTemp3, 4, smallSizeText);
+            resizeTextSize(this.txtMaxTemp4, 4, smallSizeText);
+            resizeTextSize(this.txtMaxTemp5, 4, smallSizeText);
 
-            resizeTextSize(this.txtMinTemp1, 4, samllSizeText);
-            resizeTextSize(this.txtMinTemp2, 4, samllSizeText);
-            resizeTextSize(this.txtMinTemp3, 4, samllSizeText);
-            resizeTextSize(this.txtMinTemp4, 4, samllSizeText);
-            resizeTextSize(this.txtMinTemp5, 4, samllSizeText);
+            resizeTextSize(this.txtMinTemp1, 4, smallSizeText);
+            resizeTextSize(this.txtMinTemp2, 4, smallSizeText);
+            resizeTextSize(this.txtMinTemp3, 4, smallSizeText);
+            resizeTextSize(this.txtMinTemp4, 4, smallSizeText);
+            resizeTextSize(this.txtMinTemp5, 4, smallSizeText);
 
             // Called only after all behaviors are attached, so any text it sets is laid out under
             // the font limits above.
@@ -299,13 +299,13 @@ namespace Brivevex.Control.WeatherForecast
             // Adding a behavior attaches it to the TextBlock at once.
             var behaviors = Interaction.GetBehaviors(txt);
 
-            ScaleFontInsideBorderBehavior bgResize = new ScaleFontInsideBorderBehavior();
+            ScaleFontInsideBorderBehavior scaleFontBehavior = new ScaleFontInsideBorderBehavior();
 
-            bgResize.MaxFontSize = maxSize;
-            bgResize.MinFontSize = minSize;
+            scaleFontBehavior.MaxFontSize = maxSize;
+            scaleFontBehavior.MinFontSize = minSize;
 
 
-            behaviors.Add(bgResize);
+            behaviors.Add(scaleFontBehavior);
         }
     }
 }
