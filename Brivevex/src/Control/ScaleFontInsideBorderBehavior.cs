@@ -51,7 +51,7 @@ namespace Brivevex.Control
             if (textMessageChange != null)
             {
                 TextBlock textBlock = this.AssociatedObject;
-                System.EventHandler textChanged = (e, s) => CalculateFontSize();
+                System.EventHandler textChanged = (s, e) => CalculateFontSize();
                 textMessageChange.AddValueChanged(textBlock, textChanged);
                 // The descriptor holds the block and this behavior until the handler is removed, so
                 // it is removed when the block leaves the tree and added again when it returns.

@@ -104,7 +104,7 @@ namespace Brivevex.Control
             // The target is set on the storyboard and its one child inherits it.
             Storyboard.SetTarget(showStoryboard, myLabel);
             Storyboard.SetTargetProperty(showStoryboard, new PropertyPath("Opacity"));
-            showStoryboard.Completed += (e, s) =>
+            showStoryboard.Completed += (s, e) =>
             {
                 myLabel.Opacity = 1;
                 RunAnimationBlink();
