@@ -106,8 +106,7 @@ namespace Brivevex
 
             BrivevexConfig.editingHostname = false;
 
-            JsonValue myJsonValue = JsonValue.Parse(BrivevexConfig.CURRENT_CAMPAIGN_DATA);
-            myJsonObject = myJsonValue as JsonObject;
+            myJsonObject = JsonValue.Parse(BrivevexConfig.CURRENT_CAMPAIGN_DATA) as JsonObject;
 
             if (BrivevexConfig.player.hidden_cursor == 1)
             {
@@ -130,8 +129,7 @@ namespace Brivevex
                 configStr = configStr.Substring(1, configStr.Length - 2);
                 try
                 {
-                    var configObjectTemp = JsonValue.Parse(configStr);
-                    this.configObject = configObjectTemp as JsonObject;
+                    this.configObject = JsonValue.Parse(configStr) as JsonObject;
                 }
                 catch (Exception e)
                 {
@@ -148,8 +146,7 @@ namespace Brivevex
                     {
 
                         Console.WriteLine("PLAYER CONFIG STR: " + playerConfig);
-                        var playerConfigTemp = JsonValue.Parse(playerConfig);
-                        this.playerConfigObject = playerConfigTemp as JsonObject;
+                        this.playerConfigObject = JsonValue.Parse(playerConfig) as JsonObject;
                         Console.WriteLine("PLAYER CONFIG FOUND");
                     }
                     catch (Exception e)
@@ -564,8 +561,7 @@ namespace Brivevex
             }
             else
             {
-                JsonValue myJsonValue = JsonValue.Parse(BrivevexConfig.CURRENT_CAMPAIGN_DATA);
-                myJsonObject = myJsonValue as JsonObject;
+                myJsonObject = JsonValue.Parse(BrivevexConfig.CURRENT_CAMPAIGN_DATA) as JsonObject;
                 if (myJsonObject["status"] + "" == "1")
                 {
                     this.checkAndUpdateDefaultCampaign();
@@ -1223,8 +1219,7 @@ namespace Brivevex
 
         private void renderTimeline(BlockDetail myBlockDetail, string feature, string jsondata, string link_campaign, string link_inside_layout_direction, int idle_interactive_duration, string idle_interactive_action, string software_path)
         {
-            var jsonDataObject = JsonValue.Parse(jsondata);
-            JsonObject myJsonObject = jsonDataObject as JsonObject;
+            JsonObject myJsonObject = JsonValue.Parse(jsondata) as JsonObject;
             Console.WriteLine("FEATURE ==> " + feature);
             if (feature == "image")
             {
@@ -2363,8 +2358,7 @@ namespace Brivevex
                             myMixedMediaImage.content_name = (string)item["content_name"];
                             try
                             {
-                                JsonValue myConfigValue = JsonValue.Parse((string)item["config"]);
-                                JsonObject myConfigObject = myConfigValue as JsonObject;
+                                JsonObject myConfigObject = JsonValue.Parse((string)item["config"]) as JsonObject;
                                 if (myConfigObject["slideshow_duration"] != null)
                                 {
                                     myMixedMediaImage.image_slide_time = (int)myConfigObject["slideshow_duration"];
@@ -2399,8 +2393,7 @@ namespace Brivevex
                             myMixedMediaWebsite.content_name = (string)item["content_name"];
                             try
                             {
-                                JsonValue myConfigValue = JsonValue.Parse((string)item["config"]);
-                                JsonObject myConfigObject = myConfigValue as JsonObject;
+                                JsonObject myConfigObject = JsonValue.Parse((string)item["config"]) as JsonObject;
                                 if (myConfigObject["duration"] != null)
                                 {
                                     myMixedMediaWebsite.website_time = (int)myConfigObject["duration"];
@@ -2474,8 +2467,7 @@ namespace Brivevex
                             myMixedMediaImage.content_name = (string)item["content_name"];
                             try
                             {
-                                JsonValue myConfigValue = JsonValue.Parse((string)item["config"]);
-                                JsonObject myConfigObject = myConfigValue as JsonObject;
+                                JsonObject myConfigObject = JsonValue.Parse((string)item["config"]) as JsonObject;
                                 if (myConfigObject["slideshow_duration"] != null)
                                 {
                                     myMixedMediaImage.image_slide_time = (int)myConfigObject["slideshow_duration"];
@@ -2510,8 +2502,7 @@ namespace Brivevex
                             myMixedMediaWebsite.content_name = (string)item["content_name"];
                             try
                             {
-                                JsonValue myConfigValue = JsonValue.Parse((string)item["config"]);
-                                JsonObject myConfigObject = myConfigValue as JsonObject;
+                                JsonObject myConfigObject = JsonValue.Parse((string)item["config"]) as JsonObject;
                                 if (myConfigObject["duration"] != null)
                                 {
                                     myMixedMediaWebsite.website_time = (int)myConfigObject["duration"];
@@ -2590,8 +2581,7 @@ namespace Brivevex
 
                             try
                             {
-                                JsonValue myConfigValue = JsonValue.Parse((string)item["config"]);
-                                JsonObject myConfigObject = myConfigValue as JsonObject;
+                                JsonObject myConfigObject = JsonValue.Parse((string)item["config"]) as JsonObject;
                                 if (myConfigObject["slideshow_duration"] != null)
                                 {
                                     myMixedMediaImage.image_slide_time = (int)myConfigObject["slideshow_duration"];
@@ -2626,8 +2616,7 @@ namespace Brivevex
                             myMixedMediaWebsite.content_name = (string)item["content_name"];
                             try
                             {
-                                JsonValue myConfigValue = JsonValue.Parse((string)item["config"]);
-                                JsonObject myConfigObject = myConfigValue as JsonObject;
+                                JsonObject myConfigObject = JsonValue.Parse((string)item["config"]) as JsonObject;
                                 if (myConfigObject["duration"] != null)
                                 {
                                     myMixedMediaWebsite.website_time = (int)myConfigObject["duration"];
@@ -2702,8 +2691,7 @@ namespace Brivevex
 
                             try
                             {
-                                JsonValue myConfigValue = JsonValue.Parse((string)item["config"]);
-                                JsonObject myConfigObject = myConfigValue as JsonObject;
+                                JsonObject myConfigObject = JsonValue.Parse((string)item["config"]) as JsonObject;
                                 if (myConfigObject["slideshow_duration"] != null)
                                 {
                                     myMixedMediaImage.image_slide_time = (int)myConfigObject["slideshow_duration"];
@@ -2738,8 +2726,7 @@ namespace Brivevex
                             myMixedMediaWebsite.content_name = (string)item["content_name"];
                             try
                             {
-                                JsonValue myConfigValue = JsonValue.Parse((string)item["config"]);
-                                JsonObject myConfigObject = myConfigValue as JsonObject;
+                                JsonObject myConfigObject = JsonValue.Parse((string)item["config"]) as JsonObject;
                                 if (myConfigObject["duration"] != null)
                                 {
                                     myMixedMediaWebsite.website_time = (int)myConfigObject["duration"];
@@ -3481,8 +3468,7 @@ namespace Brivevex
                         if ((string)targetCampaign["layouts"][layoutIndex]["blocks"][blockIndex]["timelines"][timelineIndex]["feature_name"] == "image")
                         {
                             string jsonData = (string)targetCampaign["layouts"][layoutIndex]["blocks"][blockIndex]["timelines"][timelineIndex]["jsondata"];
-                            JsonValue myMainJsonValue = JsonValue.Parse(jsonData);
-                            JsonObject dataImageElement = myMainJsonValue as JsonObject;
+                            JsonObject dataImageElement = JsonValue.Parse(jsonData) as JsonObject;
                             if (dataImageElement["image"] == null)
                             {
                                 continue;
@@ -3499,8 +3485,7 @@ namespace Brivevex
                         else if ((string)targetCampaign["layouts"][layoutIndex]["blocks"][blockIndex]["timelines"][timelineIndex]["feature_name"] == "video")
                         {
                             string jsonData = (string)targetCampaign["layouts"][layoutIndex]["blocks"][blockIndex]["timelines"][timelineIndex]["jsondata"];
-                            JsonValue myMainJsonValue = JsonValue.Parse(jsonData);
-                            JsonObject dataVideoElement = myMainJsonValue as JsonObject;
+                            JsonObject dataVideoElement = JsonValue.Parse(jsonData) as JsonObject;
                             string videoRemote = (string)dataVideoElement["src"];
 
                             if (!isExistsInCache(videoRemote))
@@ -3513,8 +3498,7 @@ namespace Brivevex
                         else if ((string)targetCampaign["layouts"][layoutIndex]["blocks"][blockIndex]["timelines"][timelineIndex]["feature_name"] == "slideshow")
                         {
                             string jsonData = (string)targetCampaign["layouts"][layoutIndex]["blocks"][blockIndex]["timelines"][timelineIndex]["jsondata"];
-                            JsonValue myMainJsonValue = JsonValue.Parse(jsonData);
-                            JsonObject dataSlideShowElement = myMainJsonValue as JsonObject;
+                            JsonObject dataSlideShowElement = JsonValue.Parse(jsonData) as JsonObject;
                             for (int slideShowIndex = 0; slideShowIndex < dataSlideShowElement["slideshow"].Count; slideShowIndex++)
                             {
                                 string slideShowRemote = (string)dataSlideShowElement["slideshow"][slideShowIndex]["src"];
@@ -3529,8 +3513,7 @@ namespace Brivevex
                         else if ((string)targetCampaign["layouts"][layoutIndex]["blocks"][blockIndex]["timelines"][timelineIndex]["feature_name"] == "animation")
                         {
                             string jsonData = (string)targetCampaign["layouts"][layoutIndex]["blocks"][blockIndex]["timelines"][timelineIndex]["jsondata"];
-                            JsonValue myMainJsonValue = JsonValue.Parse(jsonData);
-                            JsonObject dataAnimationElement = myMainJsonValue as JsonObject;
+                            JsonObject dataAnimationElement = JsonValue.Parse(jsonData) as JsonObject;
                             string animationRemote = (string)dataAnimationElement["src"];
                             if (!isExistsInCache(animationRemote))
                             {
@@ -3542,8 +3525,7 @@ namespace Brivevex
                         else if ((string)targetCampaign["layouts"][layoutIndex]["blocks"][blockIndex]["timelines"][timelineIndex]["feature_name"] == "video_program")
                         {
                             string jsonData = (string)targetCampaign["layouts"][layoutIndex]["blocks"][blockIndex]["timelines"][timelineIndex]["jsondata"];
-                            JsonValue myMainJsonValue = JsonValue.Parse(jsonData);
-                            JsonObject dataVideoProgramElement = myMainJsonValue as JsonObject;
+                            JsonObject dataVideoProgramElement = JsonValue.Parse(jsonData) as JsonObject;
                             for (int videoProgramIndex = 0; videoProgramIndex < dataVideoProgramElement["videoprogram"].Count; videoProgramIndex++)
                             {
                                 string videoProgramRemote = (string)dataVideoProgramElement["videoprogram"][videoProgramIndex];
@@ -3559,8 +3541,7 @@ namespace Brivevex
                         else if ((string)targetCampaign["layouts"][layoutIndex]["blocks"][blockIndex]["timelines"][timelineIndex]["feature_name"] == "marquee" || (string)targetCampaign["layouts"][layoutIndex]["blocks"][blockIndex]["timelines"][timelineIndex]["feature_name"] == "message" || (string)targetCampaign["layouts"][layoutIndex]["blocks"][blockIndex]["timelines"][timelineIndex]["feature_name"] == "htmleditor")
                         {
                             string jsonData = (string)targetCampaign["layouts"][layoutIndex]["blocks"][blockIndex]["timelines"][timelineIndex]["jsondata"];
-                            JsonValue myMainJsonValue = JsonValue.Parse(jsonData);
-                            JsonObject dataObject = myMainJsonValue as JsonObject;
+                            JsonObject dataObject = JsonValue.Parse(jsonData) as JsonObject;
                             if (jsonData.Contains("fontObject"))
                             {
                                 string fileStr = (string)dataObject["fontObject"]["file"];
