@@ -83,8 +83,8 @@ namespace Brivevex.Control.Slideshow
         }
 
         /// <summary>
-        /// Call SetDataImage and SetDataDirection first. An empty image list makes the indexing on
-        /// line 465 throw.
+        /// Call SetDataImage and SetDataDirection first. An empty image list makes the indexing in
+        /// SetImageControlAnimation throw.
         /// </summary>
         public void BeginSlideShow()
         {

@@ -169,7 +169,7 @@ namespace Brivevex.Control.Slideshow
                     // showing, ready for the next cycle.
                     SetImageControlAnimation(myImage, nextDataImage);
 
-                    // The comparison uses the value swapped at line 151 (the control that was just
+                    // The comparison uses the value swapped below (the control that was just
                     // shown). The lambda captures the parameter and reads it only after the swap.
                     if (currentImage == 1)
                     {
