@@ -48,7 +48,7 @@ namespace Brivevex.Control
             checkVideoPlayingState.Interval = 500;
             checkVideoPlayingState.Enabled = true;
 
-            this.Loaded += new RoutedEventHandler(VideoPlaylistControl_Loaded);
+            this.Loaded += new RoutedEventHandler(FFMPEGVideoPlaylistControl_Loaded);
 
 
 
@@ -69,7 +69,7 @@ namespace Brivevex.Control
         /// Set when the first entry is missing before the control is in a window.
         /// </summary>
         bool isWaitingToGetWindowForOpenMainWindow = false;
-        private void VideoPlaylistControl_Loaded(object sender, RoutedEventArgs e)
+        private void FFMPEGVideoPlaylistControl_Loaded(object sender, RoutedEventArgs e)
         {
             if (!isWaitingToGetWindowForOpenMainWindow)
             {
